@@ -1,0 +1,13 @@
+using SYLELIX;
+using UnityEngine;
+
+namespace SYLELIX
+{
+    public class UIBackButton : ClickHandler
+    {
+        protected override void onClick()
+        {
+            UI.BackAny();
+        }
+    }
+}
