@@ -6,7 +6,6 @@ using System.Linq;
 using MelvaTia.JuicyBlocks;
 using MelvaTia.JuicyBlocks.Games.Grids;
 using MelvaTia.JuicyBlocks.Games.Levels;
-using MelvaTia.JuicyBlocks.Games.Players;
 using MelvaTia.JuicyBlocks.UI.Games.Grids;
 
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using NorvaFen.Tools;
-using Easings;
 using SYLELIX;
 
 public class OMPConfig : ScriptableObject

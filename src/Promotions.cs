@@ -76,12 +76,12 @@ public class Promotions : SYLELIX.SingletonMono<Promotions>
       // remain.
       if(deviceTime.CompareTo(startTime) >= 0 && deviceTime.CompareTo(endTime) <= 0)
       {
-        // The saved count is looked up by the code exactly as passed in, without trimming or case
-        // folding.
-        var save = states.Find(o => o.code == code);
+        // The saved count is kept under the configured code, so every spelling of it shares one
+        // count.
+        var save = states.Find(o => o.code == matchingSchedule.code);
         if(save == null)
         {
-          save = new PromoSave() { code = code };
+          save = new PromoSave() { code = matchingSchedule.code };
           states.Add(save);
         }
 

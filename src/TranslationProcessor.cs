@@ -68,6 +68,14 @@ public class TranslationProcessor : SYLELIX.SingletonMono<TranslationProcessor> 
 
   void _Run(TranslationData data, Action<string> onComplete = null)
   {
+    TasksRunning.Add(data);
+    TranslationService.Translate(data.code, data.text, (string value) =>
+    {
+      TasksRunning.Remove(data);
+      if(data.result != null) data.result(value);
+      if(onComplete != null) onComplete(value);
+      Next();
+    });
   }
 
   void LateUpdate()

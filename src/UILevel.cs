@@ -2,6 +2,7 @@ using SYLELIX;
 using UnityEngine;
 using UnityEngine.UI;
 using MelvaTia.JuicyBlocks.Games.Levels;
+using MelvaTia.JuicyBlocks.UI;
 using NorvaFen.Tools;
 
 using App = MelvaTia.JuicyBlocks.App;
@@ -15,6 +16,19 @@ public class UILevel : MonoBehaviour
     [SerializeField]private AudioPlay audio;
 
     private Level m_level;
+
+    public Level Level
+    {
+        get { return m_level; }
+        set
+        {
+            if (m_level != value)
+            {
+                Init(value.DisplayName, value);
+                GetComponent<UIContext>().Level = value;
+            }
+        }
+    }
 
     public void Init(string Name, Level level)
     {

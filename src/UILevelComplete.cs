@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using SYLELIX;
 
-using MelvaTia.JuicyBlocks.Games.Scoring;
 using NorvaFen.Tools;
 
 public class UILevelComplete : MonoBehaviour

@@ -20,7 +20,7 @@ namespace SYLELIX
             return hoverHandler;
         }
 
-        public static HoverHandler Add(GameObject target, Action OnHoverEnter, Action OnHoverExit)
+        public static HoverHandler Add(GameObject target, Action OnHoverEnter, Action OnHoverExit = null)
         {
             HoverHandler hoverHandler = target.GetOrAddComponent<HoverHandler>();
 

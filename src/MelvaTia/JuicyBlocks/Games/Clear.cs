@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MelvaTia.JuicyBlocks.Games.Levels;
-using MelvaTia.JuicyBlocks.Audio;
 using MelvaTia.JuicyBlocks.Utils;
 
 namespace MelvaTia.JuicyBlocks.Games

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using MelvaTia.JuicyBlocks.Games.Levels.PuzzleTools;
-using MelvaTia.JuicyBlocks.Audio;
+using static MelvaTia.JuicyBlocks.Games.Levels.PuzzleTools;
 using MelvaTia.JuicyBlocks.Utils;
 using MelvaTia.JuicyBlocks.Games.Levels;
 

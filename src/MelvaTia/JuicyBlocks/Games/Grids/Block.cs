@@ -478,6 +478,19 @@ namespace MelvaTia.JuicyBlocks.Games.Grids
 			}
 
 			public void Update(float deltaTime) {
+				if (!IsMoving) {
+					return;
+				}
+
+				Time += deltaTime;
+				if (Time >= Duration) {
+					SnapToEnd();
+					return;
+				}
+
+				var from = From.GetPosition(Grids.Grid.CoordinateSystems.Grid);
+				var to = To.GetPosition(Grids.Grid.CoordinateSystems.Grid);
+				GridPosition = Vector2.Lerp(from, to, Time / Duration);
 			}
 
 			public void CheckForFall() {

@@ -9,6 +9,7 @@ namespace MelvaTia.JuicyBlocks.Games.Grids
     public interface IGridObjectList
     {
         void CheckForDespawns();
+        void DespawnAll();
     }
 
     public class GridObjectList<T>

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
 using MelvaTia.JuicyBlocks.Utils;
-using MelvaTia.JuicyBlocks.Utils.Extensions;
 
 namespace MelvaTia.JuicyBlocks.Games.Grids
 {

@@ -16,10 +16,10 @@ namespace MelvaTia.JuicyBlocks.UI.Games.Levels
 	public class LevelsList : MonoBehaviour
 	{
 		public RectTransform m_LevelsParent;
-		public LevelButton m_LevelButtonPrefab;
+		public UILevel m_LevelButtonPrefab;
 		
-		private Pool<LevelButton> m_LevelButtonPool;
-		private List<LevelButton> m_LevelButtons;
+		private Pool<UILevel> m_LevelButtonPool;
+		private List<UILevel> m_LevelButtons;
 
 		public LevelPack LevelPack
 		{
@@ -44,7 +44,7 @@ namespace MelvaTia.JuicyBlocks.UI.Games.Levels
 
 			if (m_LevelButtonPrefab == null)
 			{
-				m_LevelButtonPrefab = GetComponentInChildren<LevelButton>();
+				m_LevelButtonPrefab = GetComponentInChildren<UILevel>();
 				if (m_LevelButtonPrefab == null)
 				{
 					Debug.LogError("No LevelButtonPrefab");
@@ -55,8 +55,8 @@ namespace MelvaTia.JuicyBlocks.UI.Games.Levels
 
 			int numLevels = Metagame.Instance.LevelPacks.Max(p => p.Levels.Count);
 
-			m_LevelButtonPool = new Pool<LevelButton>(numLevels, m_LevelButtonPrefab, m_LevelsParent);
-			m_LevelButtons = new List<LevelButton>(numLevels);
+			m_LevelButtonPool = new Pool<UILevel>(numLevels, m_LevelButtonPrefab, m_LevelsParent);
+			m_LevelButtons = new List<UILevel>(numLevels);
 
 			m_LevelButtonPrefab.gameObject.SetActive(false);
 		}

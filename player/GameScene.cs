@@ -1,0 +1,9 @@
+namespace Player
+{
+    public static class GameScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelvaTia.JuicyBlocks
+{
+	public enum AppStates
+	{
+		Splash,
+		LevelPackSelect,
+		LevelSelect,
+		InGame,
+		GameOver,
+	}
+}

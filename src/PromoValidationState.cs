@@ -1,0 +1,10 @@
+/*
+ * The outcome of Promotions.Validate for a code.
+ */
+public enum PromoValidationState
+{
+    Valid,
+    Redeemed,
+    Expired,
+    Invalid
+}
