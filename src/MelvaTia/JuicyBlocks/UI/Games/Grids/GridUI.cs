@@ -52,6 +52,7 @@ namespace MelvaTia.JuicyBlocks.UI.Games.Grids
 			if (Blocks.TryGetValue(e.Value, out blockUI))
 			{
 				Blocks.Remove(e.Value);
+				blockUI.gameObject.SetActive(false);
 				Destroy(blockUI.gameObject);
 			}
 		}
