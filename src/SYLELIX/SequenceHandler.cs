@@ -42,11 +42,13 @@ namespace SYLELIX
 
         public void Register(TSequence seq)
         {
+            sequencesToRemove.Remove(seq);
             sequencesToAdd.AddDistinct(seq);
         }
 
         public void Unregister(TSequence seq)
         {
+            sequencesToAdd.Remove(seq);
             sequencesToRemove.AddDistinct(seq);
         }
 
@@ -54,7 +56,7 @@ namespace SYLELIX
         {
             foreach (TSequence seq in sequencesToAdd)
             {
-                sequences.Add(seq);
+                sequences.AddDistinct(seq);
             }
             sequencesToAdd.Clear();
 

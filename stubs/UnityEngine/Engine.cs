@@ -91,7 +91,15 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static string version { get; internal set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+        /// <summary>The device's language: that of the user's culture (LANG), English when it has none.</summary>
+        public static SystemLanguage systemLanguage { get; internal set; } = DeviceLanguage();
+
+        internal static SystemLanguage DeviceLanguage()
+        {
+            SystemLanguage language;
+            var culture = System.Globalization.CultureInfo.CurrentUICulture;
+            return Enum.TryParse((culture.IsNeutralCulture ? culture : culture.Parent).EnglishName, out language) ? language : SystemLanguage.English;
+        }
 
         public static void OpenURL(string url)
         {

@@ -21,6 +21,11 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
+        static SceneManager()
+        {
+            Host.Resetting += () => sceneLoaded = null;
+        }
+
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene()

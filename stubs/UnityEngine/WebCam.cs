@@ -32,11 +32,14 @@ namespace UnityEngine
             this.deviceName = string.IsNullOrEmpty(deviceName) ? devices[0].name : deviceName;
             m_Width = 640;
             m_Height = 480;
+            m_RotationAngle = this.deviceName == k_Front ? 270 : 90;
         }
+
+        internal int m_RotationAngle;
 
         public string deviceName { get; }
         public bool isPlaying { get; private set; }
-        public int videoRotationAngle { get { return deviceName == k_Front ? 270 : 90; } }
+        public int videoRotationAngle { get { return m_RotationAngle; } }
         public bool videoVerticallyMirrored { get { return deviceName == k_Front; } }
 
         public void Play() { isPlaying = true; }

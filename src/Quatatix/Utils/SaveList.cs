@@ -76,7 +76,7 @@ namespace Quatatix.Utils
         if (indexBuilder.Length > 0)
           indexBuilder.Append("|");
 
-        indexBuilder.Append(SaveData.TypeCodeFromObject(value));
+        indexBuilder.Append(value != null ? SaveData.TypeCodeFromObject(value) : "N");
       }
 
       SaveData.SaveRaw(this.GetFullKey("##index##"), indexBuilder.ToString());
@@ -95,7 +95,8 @@ namespace Quatatix.Utils
 
       foreach (var value in this.Values)
       {
-        this.SaveEntry(index, value);
+        if (value != null)
+          this.SaveEntry(index, value);
         index++;
       }
     }
@@ -136,7 +137,7 @@ namespace Quatatix.Utils
 
     private void LoadEntry(IndexEntry indexEntry)
     {
-      this.Values.Add(SaveData.LoadRaw(this.GetFullKey(indexEntry.Index), indexEntry.Type));
+      this.Values.Add(indexEntry.Type == SaveDataTypes.Unknown ? null : SaveData.LoadRaw(this.GetFullKey(indexEntry.Index), indexEntry.Type));
     }
 
     public override void Load()

@@ -436,6 +436,7 @@ namespace Quatatix.Utils
       }
 
       var list = collection.GetOrCreateCollection<SaveList, int>(key);
+      list.Clear();
 
       var index = 0;
                     
