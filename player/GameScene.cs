@@ -118,9 +118,7 @@ namespace Player
             Host.Set(level, "B_Level", button);
             Host.Set(level, "title", button.GetComponentInChildren<Text>(true));
             Host.Set(level, "stars", NewStars(button.transform));
-            var play = button.gameObject.AddComponent<AudioPlay>();
-            play.theEvent = SYLELIX.EventType.OnClick;
-            Host.Set(level, "audio", play);
+            Host.Set(level, "audio", button.GetComponent<AudioPlay>());
             var locked = NewLabel("Locked", button.transform, "Locked").gameObject.AddComponent<LevelStateUI>();
             locked.m_ShowWhileLocked = locked.m_ShowWhileIncomplete = locked.m_ShowWhileCompleted = true;
             return level;
@@ -246,6 +244,9 @@ namespace Player
             go.transform.SetParent(parent, false);
             go.AddComponent<Image>();
             NewLabel("Label", go.transform, label);
+            var click = go.AddComponent<AudioPlay>();
+            click.key = "button_click_standard";
+            click.theEvent = SYLELIX.EventType.OnClick;
             return go.AddComponent<Button>();
         }
 
