@@ -229,7 +229,7 @@ namespace SYLELIX
 
             stopMusic(fadeDuration);
 
-            AudioSource source = GetSource(name);
+            AudioSource source = GetSource(name).SetMusic();
 
             System.Action playAction = () => PlayLoop(source, fadeDuration);
 

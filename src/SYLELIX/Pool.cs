@@ -134,6 +134,7 @@ namespace SYLELIX
 
             Pooling.Instance.Register(cloned_obj, this);
 
+            spawned++;
             SetDespawned(cloned_obj);
 
             return cloned_obj;

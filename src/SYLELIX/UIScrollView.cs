@@ -161,7 +161,7 @@ namespace SYLELIX
 
         public RectTransform Add(RectTransform rt)
         {
-            int index = items.Count - 1;
+            int index = items.Count;
             rt.ReparentAndReset(contentGrid.transform);
             InitializeItem(index, rt);
             SnapContent();
