@@ -106,7 +106,7 @@ namespace UnityEngine
                 }
                 foreach (var component in go.m_Components)
                 {
-                    if (type.IsInstanceOfType(component) && (!(component is Behaviour) || ((Behaviour)component).enabled))
+                    if (type.IsInstanceOfType(component))
                     {
                         found.Add(component);
                     }

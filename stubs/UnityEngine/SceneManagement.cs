@@ -77,6 +77,7 @@ namespace UnityEngine
             m_Scene = scene;
             allowSceneActivation = true;
             Host.AfterUpdate += Advance;
+            Host.Resetting += () => Host.AfterUpdate -= Advance;
         }
 
         public bool allowSceneActivation { get; set; }
