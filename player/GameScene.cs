@@ -150,14 +150,12 @@ namespace Player
             }
 
             var config = Resources.Load<AppConfig>("APP").m_Metagame.m_Game.m_Grid;
-            var board = new GameObject("Board", typeof(RectTransform));
-            board.transform.SetParent(t, false);
+            var board = NewObject("Board", t);
             ((RectTransform)board.transform).sizeDelta = new Vector2(config.m_LevelWidth, config.m_LevelHeight) * CellSize;
             var gridUI = board.AddComponent<GridUI>();
             Host.Set(view, "gridUI", gridUI);
 
-            var block = new GameObject("Block", typeof(RectTransform)).AddComponent<BlockUI>();
-            block.transform.SetParent(board.transform, false);
+            var block = NewObject("Block", board.transform).AddComponent<BlockUI>();
             block.m_Image = block.gameObject.AddComponent<Image>();
             gridUI.m_BlockTemplate = block;
 
@@ -206,11 +204,17 @@ namespace Player
 
         #region Building blocks
 
-        static GameObject NewPanel(string name, Transform parent)
+        static GameObject NewObject(string name, Transform parent)
         {
             var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        static GameObject NewPanel(string name, Transform parent)
+        {
+            var go = NewObject(name, parent);
             var rect = (RectTransform)go.transform;
-            rect.SetParent(parent, false);
             rect.anchorMin = Vector2.zero;
             rect.anchorMax = Vector2.one;
             rect.sizeDelta = Vector2.zero;
@@ -231,8 +235,7 @@ namespace Player
 
         static Text NewLabel(string name, Transform parent, string text)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
+            var go = NewObject(name, parent);
             var label = go.AddComponent<Text>();
             label.text = text;
             return label;
@@ -240,8 +243,7 @@ namespace Player
 
         static Button NewButton(string name, Transform parent, string label)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
+            var go = NewObject(name, parent);
             go.AddComponent<Image>();
             NewLabel("Label", go.transform, label);
             var click = go.AddComponent<AudioPlay>();
@@ -252,8 +254,7 @@ namespace Player
 
         static Toggle NewToggle(string name, Transform parent, string label)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent, false);
+            var go = NewObject(name, parent);
             NewLabel("Label", go.transform, label);
             return go.AddComponent<Toggle>();
         }
@@ -263,9 +264,7 @@ namespace Player
             var stars = new Image[3];
             for (int i = 0; i < stars.Length; i++)
             {
-                var go = new GameObject("Star", typeof(RectTransform));
-                go.transform.SetParent(parent, false);
-                stars[i] = go.AddComponent<Image>();
+                stars[i] = NewObject("Star", parent).AddComponent<Image>();
             }
             return stars;
         }
