@@ -6,7 +6,7 @@
  *   key KEYCODE                   press a key; it is held through the next "frames" command
  *   gui LABEL                     press the IMGUI button with that label
  *   focus on|off                  the application gains or loses focus
- *   screen                        print what is visible
+ *   screen                        print what is visible, and the sounds playing
  * Names match with or without the "(Clone)" that copies carry.
  */
 using System;
@@ -190,7 +190,7 @@ namespace Player
 
         void Screen()
         {
-            m_Output.WriteLine("== " + App.Instance.State);
+            m_Output.WriteLine("== " + App.Instance.State + (Time.timeScale != 1f ? " (time x" + Time.timeScale + ")" : ""));
             foreach (Transform child in UnityEngine.Object.FindObjectOfType<Canvas>().transform)
             {
                 if (Visible(child.gameObject))
@@ -204,6 +204,11 @@ namespace Player
                         }
                     }
                 }
+            }
+            var playing = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name + (a.mute ? " (muted)" : ""));
+            if (playing.Any())
+            {
+                m_Output.WriteLine("sound: " + string.Join(", ", playing));
             }
             if (Host.GuiButtons.Count > 0)
             {

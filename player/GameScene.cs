@@ -36,7 +36,7 @@ namespace Player
             var audio = new GameObject("Audio").AddComponent<Audio>();
             foreach (var name in s_Sounds)
             {
-                audio.clips.Add(AudioClip.Create(name, 44100, 1, 44100, false));
+                audio.clips.Add(AudioClip.Create(name, 22050, 1, 44100, false));
             }
             var music = new AudioClip[s_Music.Length];
             for (int i = 0; i < music.Length; i++)

@@ -30,15 +30,19 @@ public class AppViewTests
         TestGame.Start();
         TestGame.Play(TestGame.Level(0, 0));
         TestGame.Swap(3, 0, 2, 0);
-        Host.Frames(90);
+        for (int i = 0; i < 120 && !Shown<UILevelComplete>(); i++)
+        {
+            Host.Frame();
+        }
 
         Assert.True(Shown<UILevelComplete>());
+        Host.Frames(30);
+        Assert.True(Playing("ingame_stars_3"));
         Assert.Equal("Juicy One\nComplete", System.Text.RegularExpressions.Regex.Replace(Text("UILevelComplete", "Title"), "<[^>]+>", ""));
         Assert.Equal("0:01", Text("UILevelComplete", "Time"));
         Assert.Equal("1", Text("UILevelComplete", "Tries"));
         Assert.All(UI.Get<UILevelComplete>().GetComponentsInChildren<Image>().Where(i => i.name == "Star"), s => Assert.Equal(OMPApp.Config.starColorOn, s.color));
         Assert.Contains(Host.Log, l => l.StartsWith("Analytics: Level Complete") && l.Contains("Stars=3"));
-        Assert.True(Playing("ingame_stars_3"));
     }
 
     [Fact]
