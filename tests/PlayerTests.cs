@@ -62,6 +62,18 @@ public class PlayerTests
     }
 
     [Fact]
+    public void Three_touches_twice_open_the_debug_menu_too()
+    {
+        TestGame.Start();
+        foreach (var touches in new[] { 3, 0, 3 })
+        {
+            Host.SetTouchCount(touches);
+            Host.Frame();
+        }
+        Assert.Equal(new[] { "Levels", "Reset Data" }, Host.GuiButtons);
+    }
+
+    [Fact]
     public void Commands_that_cannot_be_done_say_so()
     {
         TestGame.Start();

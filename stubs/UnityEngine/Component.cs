@@ -1,9 +1,8 @@
 /*
  * Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour: the component side of
- * the object model, enabling and disabling, coroutines (null, WaitForSeconds, WaitForEndOfFrame,
- * nested enumerators and coroutines) and Invoke.
+ * the object model, enabling and disabling, and coroutines (null, WaitForSeconds, WaitForEndOfFrame,
+ * nested enumerators and coroutines).
  */
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -19,15 +18,13 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.m_Transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+        public string tag { get { return m_GameObject.tag; } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null) { m_GameObject.SendMessage(methodName, value); }
 
         internal override void DestroyNow()
         {
@@ -93,17 +90,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var coroutine in m_Coroutines.ToArray())
-            {
-                if (coroutine.m_Routine == routine)
-                {
-                    coroutine.Stop();
-                }
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var coroutine in m_Coroutines.ToArray())
@@ -115,17 +101,6 @@ namespace UnityEngine
         public static void print(object message)
         {
             Debug.Log(message);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Lifecycle.Call(this, methodName);
         }
     }
 
@@ -148,7 +123,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Routine;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         object m_Waiting;
         float m_WaitLeft;
@@ -158,7 +132,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Routine = routine;
             m_Stack.Push(routine);
         }
 

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Unity engine's static services: Time, Input and KeyCode, Screen, Application,
  * Debug and Random. Their state is driven by the host (Host.cs): the frame loop sets the times,
- * the host's key and touch calls set the input, and Debug writes to the host's log.
+ * the host's key and pointer calls set the input, and Debug writes to the host's log.
  */
 using System;
 
@@ -13,7 +13,7 @@ namespace UnityEngine
         internal static bool s_InFixedStep;
 
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
@@ -44,21 +44,18 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return Host.s_KeysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return Host.s_KeysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return Host.s_KeysUp.Contains(key); }
     }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
-        public static float dpi { get; internal set; } = 480f;
-        public static bool fullScreen { get; private set; } = true;
+        public static float dpi { get; } = 480f;
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 
@@ -89,7 +86,7 @@ namespace UnityEngine
         }
 
         public static bool isPlaying { get { return true; } }
-        public static string version { get; internal set; } = "1.0";
+        public static string version { get; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
         /// <summary>The device's language: that of the user's culture (LANG), English when it has none.</summary>
         public static SystemLanguage systemLanguage { get; internal set; } = DeviceLanguage();

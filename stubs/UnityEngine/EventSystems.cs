@@ -36,9 +36,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
         public GameObject pointerDrag { get; set; }
     }
 

@@ -175,7 +175,7 @@ namespace UnityEngine
 
         #endregion
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (var component in m_Components.OfType<MonoBehaviour>().ToArray())
             {
@@ -185,7 +185,7 @@ namespace UnityEngine
                         .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length <= 1);
                     if (method != null)
                     {
-                        method.Invoke(component, method.GetParameters().Length == 1 ? new[] { value } : null);
+                        method.Invoke(component, method.GetParameters().Length == 1 ? new object[1] : null);
                         break;
                     }
                 }

@@ -29,11 +29,6 @@ namespace UnityEngine
             return method;
         }
 
-        internal static bool Has(Component component, string name)
-        {
-            return Find(component.GetType(), name) != null;
-        }
-
         /// <summary>Calls the named method if the component has one; an exception is logged, as the engine does.</summary>
         internal static void Call(Component component, string name, params object[] args)
         {

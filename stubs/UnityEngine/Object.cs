@@ -17,7 +17,6 @@ namespace UnityEngine
         internal bool m_Destroyed;
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_Id; }
 
@@ -33,25 +32,17 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object other) { return other is Object ? this == (Object)other : other == null && this == null; }
         public override int GetHashCode() { return m_Id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
             if (obj == null)
             {
                 return;
             }
-            if (t > 0f)
-            {
-                Host.DestroyLater(obj, t);
-            }
-            else
-            {
-                Host.s_PendingDestroy.Add(obj);
-            }
+            Host.s_PendingDestroy.Add(obj);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -120,37 +111,10 @@ namespace UnityEngine
             return (T)Copier.Instantiate(original, null, false);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Copier.Instantiate(original, parent, false);
-        }
-
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Copier.Instantiate(original, parent, worldPositionStays);
         }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = (T)Copier.Instantiate(original, null, false);
-            var t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return copy;
-        }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 
     public class ScriptableObject : Object
@@ -172,11 +136,8 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
 
-        public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text)) { }
-
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
-        public byte[] bytes { get { return m_Bytes; } }
     }
 }

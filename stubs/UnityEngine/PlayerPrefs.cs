@@ -57,10 +57,10 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
+        public static float GetFloat(string key)
         {
             object value;
-            return Values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
+            return Values.TryGetValue(key, out value) && value is float ? (float)value : 0f;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -70,8 +70,6 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { Values.Remove(key); }
 
         public static void DeleteAll() { Values.Clear(); }
 

@@ -38,16 +38,6 @@ namespace UnityEngine.SceneManagement
             Host.RequestScene(sceneBuildIndex);
         }
 
-        public static void LoadScene(string sceneName)
-        {
-            Host.RequestScene(Host.SceneIndex(sceneName));
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return new AsyncOperation(sceneBuildIndex);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             return new AsyncOperation(Host.SceneIndex(sceneName));

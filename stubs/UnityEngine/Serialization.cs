@@ -92,14 +92,14 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static string ToJson(object obj, bool prettyPrint = false)
+        public static string ToJson(object obj)
         {
             if (obj == null)
             {
                 return string.Empty;
             }
             var builder = new StringBuilder();
-            WriteObject(builder, obj, prettyPrint, 0);
+            WriteObject(builder, obj);
             return builder.ToString();
         }
 
@@ -129,7 +129,7 @@ namespace UnityEngine
 
         #region Writing
 
-        static void WriteObject(StringBuilder builder, object obj, bool pretty, int depth)
+        static void WriteObject(StringBuilder builder, object obj)
         {
             builder.Append('{');
             bool first = true;
@@ -140,30 +140,13 @@ namespace UnityEngine
                     builder.Append(',');
                 }
                 first = false;
-                NewLine(builder, pretty, depth + 1);
                 builder.Append('"').Append(field.Name).Append("\":");
-                if (pretty)
-                {
-                    builder.Append(' ');
-                }
-                WriteValue(builder, field.GetValue(obj), field.FieldType, pretty, depth + 1);
-            }
-            if (!first)
-            {
-                NewLine(builder, pretty, depth);
+                WriteValue(builder, field.GetValue(obj), field.FieldType);
             }
             builder.Append('}');
         }
 
-        static void NewLine(StringBuilder builder, bool pretty, int depth)
-        {
-            if (pretty)
-            {
-                builder.Append('\n').Append(' ', depth * 4);
-            }
-        }
-
-        static void WriteValue(StringBuilder builder, object value, Type type, bool pretty, int depth)
+        static void WriteValue(StringBuilder builder, object value, Type type)
         {
             var element = Serialized.ElementType(type);
             if (type == typeof(string))
@@ -196,18 +179,13 @@ namespace UnityEngine
                     {
                         builder.Append(',');
                     }
-                    NewLine(builder, pretty, depth + 1);
-                    WriteValue(builder, item, element, pretty, depth + 1);
-                }
-                if (i > 0)
-                {
-                    NewLine(builder, pretty, depth);
+                    WriteValue(builder, item, element);
                 }
                 builder.Append(']');
             }
             else
             {
-                WriteObject(builder, value ?? Serialized.New(type), pretty, depth);
+                WriteObject(builder, value ?? Serialized.New(type));
             }
         }
 

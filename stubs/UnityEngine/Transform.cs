@@ -3,7 +3,6 @@
  * sibling order, local and world position, rotation and scale, and the RectTransform layout maths
  * (anchors, pivot, anchoredPosition, sizeDelta, offsets, rect, world corners) as the engine does it.
  */
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -67,11 +66,7 @@ namespace UnityEngine
 
         #region Hierarchy
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return m_Parent; } }
 
         public void SetParent(Transform parent)
         {
@@ -148,21 +143,7 @@ namespace UnityEngine
             m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
         }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t.m_Parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
@@ -216,12 +197,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_AnchoredPosition;
@@ -300,22 +275,6 @@ namespace UnityEngine
                 m_AnchoredPosition = (Vector2)value - parent.min - Vector2.Scale(parent.size, anchor);
                 m_LocalPosition.z = value.z;
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parentSize = ParentRect.size;
-            int i = (int)axis;
-            var delta = m_SizeDelta;
-            if (i == 0)
-            {
-                delta.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
-            }
-            else
-            {
-                delta.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
-            }
-            m_SizeDelta = delta;
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)

@@ -51,7 +51,7 @@ namespace UnityEngine
         bool m_OverrideSorting;
         string m_SortingLayerName = "Default";
 
-        public Camera worldCamera { get { return m_WorldCamera; } set { m_WorldCamera = value; } }
+        public Camera worldCamera { get { return m_WorldCamera; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
@@ -317,7 +317,7 @@ namespace UnityEngine.UI
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
+        public bool vertical { get { return m_Vertical; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
         protected virtual void LateUpdate() { }

@@ -8,14 +8,12 @@ namespace UnityEngine
 {
     public struct WebCamDevice
     {
-        internal WebCamDevice(string name, bool isFrontFacing)
+        internal WebCamDevice(string name)
         {
             this.name = name;
-            this.isFrontFacing = isFrontFacing;
         }
 
         public string name { get; }
-        public bool isFrontFacing { get; }
     }
 
     public sealed class WebCamTexture : Texture
@@ -24,7 +22,7 @@ namespace UnityEngine
 
         public static WebCamDevice[] devices
         {
-            get { return new[] { new WebCamDevice("Back Camera", false), new WebCamDevice(k_Front, true) }; }
+            get { return new[] { new WebCamDevice("Back Camera"), new WebCamDevice(k_Front) }; }
         }
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
