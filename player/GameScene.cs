@@ -130,7 +130,7 @@ namespace Player
             var view = NewView("UIGame", root).AddComponent<UIGame>();
             var t = view.transform;
             Host.Set(view, "title", NewLabel("Title", t, ""));
-            Host.Set(view, "moves", NewLabel("Moves", t, ""));
+            Host.Set(view, "moves", NewLabel("Moves", t, "Moves"));
             Host.Set(view, "B_Pause", NewButton("Pause", t, "Pause"));
             var hint = NewButton("Hint", t, "Hint");
             Host.Set(view, "B_Hint", hint);
@@ -199,6 +199,8 @@ namespace Player
             var settings = NewView("UISettings", root).AddComponent<UISettings>();
             Host.Set(settings, "T_Sound", NewToggle("Sound", settings.transform, "Sound"));
             Host.Set(settings, "T_Music", NewToggle("Music", settings.transform, "Music"));
+            NewButton("RemoveAds", settings.transform, "Remove Ads").onClick.AddListener(() => OMPApp.Instance.RemoveAds());
+            NewButton("Restore", settings.transform, "Restore Purchases").onClick.AddListener(() => OMPApp.Instance.RestorePurchase());
             NewButton("Close", settings.transform, "Close").gameObject.AddComponent<UIBackButton>();
         }
 

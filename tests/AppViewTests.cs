@@ -181,6 +181,11 @@ public class AppViewTests
         Click("Music");
         Assert.True(Audio.SoundMuted);
         Assert.True(Audio.MusicMuted);
+        Click("RemoveAds");
+        Click("Restore");
+        Assert.False(OMPApp.Instance.IsAdsRemoved);
+        Assert.Contains("Purchase remove_ads: not paid (billing stand-in)", Host.Log);
+        Assert.Contains("Restore purchases: nothing restored (billing stand-in)", Host.Log);
         Host.Quit();
 
         TestGame.Start(keepData: true);

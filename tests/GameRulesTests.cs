@@ -149,8 +149,17 @@ public class GameRulesTests
 
         Assert.False(TestGame.Level(0, 0).IsCompleted);
         Assert.Equal(AppStates.Splash, App.Instance.State);
+
+        Host.Frames(75);
+        TestGame.Play(TestGame.Level(0, 0));
+        TestGame.Swap(3, 0, 2, 0);
+        Assert.Contains(", ingame_level_complete", PlayerTests.Run("screen"));
+        Host.Frames(60);
+        var end = PlayerTests.Run("screen");
+        Assert.Contains("<UILevelComplete> stars ***", end);
+        Assert.DoesNotContain("<PopupBackground>", end);
         TestGame.Start(keepData: true);
-        Assert.False(TestGame.Level(0, 0).IsCompleted);
+        Assert.Equal(1, TestGame.Level(0, 0).Plays);
     }
 
     [Theory]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -6,7 +7,7 @@ using Xunit;
 /// <summary>The player's typed commands (issue 5) on the scene it builds.</summary>
 public class PlayerTests
 {
-    static string Run(params string[] lines)
+    internal static string Run(params string[] lines)
     {
         var output = new StringWriter();
         var commands = new Commands(output);
@@ -32,6 +33,17 @@ public class PlayerTests
         var end = Run("drag 3 0 left", "frames 120", "screen");
         Assert.Contains("<UILevelComplete> stars ***", end);
         Assert.Contains("[Next] Next", end);
+    }
+
+    [Fact]
+    public void In_French_the_moves_and_the_defeat_title_are_translated()
+    {
+        TestGame.Start();
+        SYLELIX.Localisation.SetLanguage("fr");
+        Assert.Contains("\"3 Coups\"", Run(s_FirstLevel.Concat(new[] { "screen" }).ToArray()));
+
+        var lost = Run("drag 0 0 right", "frames 60", "drag 0 0 right", "frames 60", "drag 0 0 right", "frames 30", "screen");
+        Assert.Contains("<DefeatOverlay>\n  \"Plus de coups\"", lost);
     }
 
     [Fact]

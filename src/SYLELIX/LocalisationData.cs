@@ -161,7 +161,7 @@ namespace SYLELIX
             var split = GetSplit(text);
 
             var list = new List<LocalisationEntry>();
-            foreach (var entry in Entries)
+            foreach (var entry in Entries.OrderByDescending(e => e.DefaultValue.Length))
             {
                 var match = Regex.Match(split, entry.DefaultValue, RegexOptions.IgnoreCase);
                 if (match.Success)

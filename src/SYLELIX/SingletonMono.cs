@@ -27,6 +27,7 @@ namespace SYLELIX
 
                     if (_instance != null)
                     {
+                        hasBeenInit = false;
                         _instance.InternalInit();
                     }
                 }
