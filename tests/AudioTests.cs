@@ -183,4 +183,30 @@ public class AudioTests
         Host.Frame();
         Assert.True(play.GetComponent<AudioPlay>() == null && back.GetComponent<AudioPlay>() == null);
     }
+
+    [Fact]
+    public void PlayingByAKeyOtherThanItsClipsNameUsesThatKeysSettings()
+    {
+        MakeAudio(null, new AudioData { m_key = "bell", clip = Lib.Clip("chime", 0.5f), volume = 0.3f, pitch = 0.8f });
+        var source = Audio.Play("bell");
+        Assert.Equal((0.3f, 0.8f), (source.volume, source.pitch));
+    }
+
+    [Fact]
+    public void ButtonsClickSilentlyAfterRemoveAudioAndOnceAfterSetAudioAgain()
+    {
+        var audio = MakeAudio();
+        var play = Lib.Add<Button>("Play");
+        var setter = Lib.Add<AudioButtonSoundSetter>("Setter", null, ("clip", audio.clips[0]), ("buttons", new List<Button> { play }));
+        setter.SetAudio();
+        Host.Frame();
+        setter.RemoveAudio();
+        Host.Frame();
+        Host.Click(play.gameObject);
+        Assert.Empty(audio.soundList);
+        setter.SetAudio();
+        Host.Frame();
+        Host.Click(play.gameObject);
+        Assert.Single(audio.soundList);
+    }
 }

@@ -101,4 +101,17 @@ public class PoolTests
         Assert.False(bead.IsSpawned);
         Assert.Same(bead, Bead.Spawn());
     }
+
+    [Fact]
+    public void PoolTakesBackAComponentItItHandedOut()
+    {
+        Host.Reset();
+        var pool = new Pool<Text>(2);
+        var (a, b) = (pool.Take(), pool.Take());
+        Assert.True(MelvaTia.JuicyBlocks.Utils.Pool.TryGive(a));
+        MelvaTia.JuicyBlocks.Utils.Pool.GiveOrDestroy(b);
+        Host.Frame();
+        Assert.True(b != null && !b.gameObject.activeSelf);
+        Assert.Equal((0, 2), (pool.SpawnedCount, pool.DespawnedCount));
+    }
 }

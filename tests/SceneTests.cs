@@ -33,7 +33,7 @@ public class SceneTests
         Host.Frames(55);
         Assert.Equal(0f, GUI.color.a);
         Host.Frames(15);
-        Assert.InRange(GUI.color.a, 0.1f, 0.5f);
+        Assert.InRange(GUI.color.a, 0.1f, 0.7f);
         Assert.Null(s_Board);
         Assert.Equal(Color.red, Lib.Get<Texture2D>(controller, "tex").GetPixel(0, 0));
         Host.Frames(15);
@@ -68,5 +68,27 @@ public class SceneTests
         SceneController.SetLocked(false);
         Host.Frames(15);
         Assert.NotNull(s_Board);
+    }
+
+    [Fact]
+    public void EachFadeShowsItsColourAndFadeInOutUsesFadeColor()
+    {
+        var controller = Load(0.25f);
+        Host.Frames(120);
+        SceneController.FadeIn(0.1f, Color.blue);
+        Host.Frame();
+        Assert.Equal(Color.blue, Lib.Get<Texture2D>(controller, "tex").GetPixel(0, 0));
+        SceneController.SetColor(Color.green);
+        SceneController.FadeInOut(0.1f, 0.1f);
+        Host.Frames(10);
+        Assert.Equal((Color.green, Color.green), (Lib.Get<Color>(controller, "fadeColor"), Lib.Get<Texture2D>(controller, "tex").GetPixel(0, 0)));
+    }
+
+    [Fact]
+    public void TheSceneActivatesBehindAFullCover()
+    {
+        Load(0.3f);
+        for (int frame = 0; frame < 120 && s_Board == null; frame++) { Host.Frame(); }
+        Assert.Equal(1f, GUI.color.a);
     }
 }

@@ -129,4 +129,15 @@ public class TimingTests
         go.AddComponent<AutoDestroy>().Delay = 1f;
         Assert.InRange(RunFrame(() => go == null), 61, 63);
     }
+
+    [Fact]
+    public void KillAllStopsASequenceMadeInTheSameFrame()
+    {
+        Host.Reset();
+        int runs = 0;
+        Sequencer.Invoke(() => runs++, 0f);
+        Sequencer.KillAll();
+        Host.Frames(5);
+        Assert.Equal(0, runs);
+    }
 }

@@ -288,12 +288,12 @@ namespace SYLELIX
                 dictionary_source_settings[source] = new AudioData();
             return dictionary_source_settings[source];
         }
-        AudioSource GetSource(AudioClip clip)
+        AudioSource GetSource(AudioClip clip, string key = null)
         {
             if (clip == null) return null;
 
             string name = clip.name;
-            AudioData data = GetData(name);
+            AudioData data = GetData(key ?? name);
 
             if (!dictionary_sources.ContainsKey(name))
                 dictionary_sources[name] = new List<AudioSource>();
@@ -301,7 +301,7 @@ namespace SYLELIX
             List<AudioSource> source_list = dictionary_sources[name];
 
             // Create AudioSource
-            AudioSource source = new GameObject(name).AddComponent<AudioSource>();
+            AudioSource source = new GameObject(key ?? name).AddComponent<AudioSource>();
             Util.ReparentAndReset(source.transform, transform);
             source.clip = clip;
             source.SetSound();
@@ -326,7 +326,7 @@ namespace SYLELIX
                 return null;
             }
 
-            return GetSource(clip);
+            return GetSource(clip, name);
         }
         #endregion
 
@@ -441,7 +441,7 @@ namespace SYLELIX
         float VolumeData(AudioSource source)
         {
             float volume = 1;
-            string name = source.clip.name;
+            string name = source.name;
             if (dictionary_clip_settings.ContainsKey(name))
                 volume *= dictionary_clip_settings[name].volume;
             if (dictionary_source_settings.ContainsKey(source))

@@ -9,7 +9,7 @@ namespace SYLELIX
         #region Action
         protected override void Action()
         {
-            Audio.Play(key);
+            if (this != null) Audio.Play(key);
         }
         #endregion
     }

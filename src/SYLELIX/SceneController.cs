@@ -77,7 +77,7 @@ namespace SYLELIX
         }
 
         /// <summary>
-        /// Always uses white rather than fadeColor. dt serves both as each fade's duration and as
+        /// Uses fadeColor like FadeIn()/FadeOut(). dt serves both as each fade's duration and as
         /// the time its sequence step is given.
         /// </summary>
         public static void FadeInOut(float fadeDuration, float showDuration)
@@ -85,9 +85,9 @@ namespace SYLELIX
             float dt = fadeDuration;
 
             Sequencer.Sequence()
-                .Append(() => FadeIn(dt, Color.white), dt)
+                .Append(() => FadeIn(dt, Instance.fadeColor), dt)
                 .Wait(showDuration)
-                .Append(() => FadeOut(dt, Color.white), dt);
+                .Append(() => FadeOut(dt, Instance.fadeColor), dt);
         }
 
         public static void SetLocked(bool isLocked)
@@ -163,8 +163,8 @@ namespace SYLELIX
 
         /// <summary>
         /// isLocked stops both loading and fading. Each frame fadeAlpha moves by fadeDirection ×
-        /// deltaTime / fadeTime / 2, clamped to 0–1, so a full fade takes twice fadeTime: with
-        /// fadeTime 0.5, alpha changes by 1 per second. A fadeTime of 0 freezes the overlay. On a
+        /// deltaTime / fadeTime, clamped to 0–1, so a full fade takes fadeTime: with
+        /// fadeTime 0.5, alpha changes by 2 per second. A fadeTime of 0 freezes the overlay. On a
         /// level's first frame, a fade-out starting from alpha 0 jumps to 1 so the new scene begins
         /// covered.
         /// </summary>
@@ -200,7 +200,7 @@ namespace SYLELIX
                     fadeAlpha = 1f;
 
                 //tween
-                fadeAlpha += fadeDirection * Time.deltaTime / fadeTime / 2f;
+                fadeAlpha += fadeDirection * Time.deltaTime / fadeTime;
 
                 //clamp
                 fadeAlpha = Mathf.Clamp01(fadeAlpha);
@@ -209,7 +209,7 @@ namespace SYLELIX
         }
 
         /// <summary>
-        /// The texture is built once from the fadeColor current at the first call and then reused;
+        /// The texture is built once and given the fadeColor current at each call;
         /// only its alpha follows fadeAlpha, while the GUI tint's RGB is kept. GUI.depth draws
         /// lower values on top, so -1000 covers other OnGUI drawing.
         /// </summary>
@@ -218,9 +218,9 @@ namespace SYLELIX
             if (tex == null)
             {
                 tex = new Texture2D(1, 1);
-                tex.SetPixel(0, 0, fadeColor);
-                tex.Apply();
             }
+            tex.SetPixel(0, 0, fadeColor);
+            tex.Apply();
             GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, fadeAlpha);
             GUI.depth = drawDepth;
             GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), tex);

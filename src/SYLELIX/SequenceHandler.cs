@@ -31,6 +31,7 @@ namespace SYLELIX
             {
                 Instance.Unregister(seq);
             }
+            Instance.sequencesToAdd.Clear();
         }
 
         TSequence sequence()

@@ -24,8 +24,6 @@ namespace MelvaTia.JuicyBlocks.Utils
 
 		public static bool TryGive(object item)
 		{
-			item = GetGameObjectOrSelf(item);
-
 			Pool pool;
 			if (!s_ItemsToPools.TryGetValue(item, out pool))
 			{
