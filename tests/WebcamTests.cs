@@ -1,3 +1,4 @@
+using System;
 using SYLELIX;
 using UnityEngine;
 using UnityEngine.UI;
@@ -91,5 +92,26 @@ public class WebcamTests
             Assert.Equal((names[i][1] == 'R' ? 559 : 80) / 640f, seen[i].r, 0.01f);
             Assert.Equal((names[i][0] == 'T' ? 479 : 0) / 480f, seen[i].g, 0.01f);
         }
+    }
+
+    // 640x480 crops x 80-559, y 0-359 of the frame and 480x640 x 80-719, y 0-479; a quarter turn
+    // swaps the photo's sides. Its bottom-left and bottom-right show frame pixels x0,y0 and x1,y1.
+    [Theory]
+    [InlineData(640, 480, 90, false, 360, 480, 559, 0, 559, 359)]
+    [InlineData(640, 480, 270, true, 360, 480, 559, 359, 559, 0)]
+    [InlineData(480, 640, 270, false, 480, 640, 80, 479, 80, 0)]
+    public void NonSquareCaptureIsTurnedWithItsSidesSwapped(int width, int height, int angle, bool front, int w, int h, int x0, int y0, int x1, int y1)
+    {
+        var output = Setup();
+        Webcam.StartCamera(width, height);
+        if (front)
+            Webcam.Cycle();
+        ((WebCamTexture)output.texture).m_RotationAngle = angle;
+        Host.Frame();
+        var photo = Capture();
+
+        Assert.Equal((w, h), (photo.width, photo.height));
+        Color bl = photo.GetPixel(0, 0), br = photo.GetPixel(w - 1, 0);
+        Assert.Equal(new[] { x0 / 640f, y0 / 480f, x1 / 640f, y1 / 480f }, new[] { bl.r, bl.g, br.r, br.g }, (a, b) => Math.Abs(a - b) < 0.01f);
     }
 }

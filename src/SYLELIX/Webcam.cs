@@ -191,51 +191,54 @@ namespace SYLELIX
 
       var result = new Texture2D(2, 2);
       result.Resize(w, h);
+      if(Mathf.Abs(camTexture.videoRotationAngle) % 180 == 90)
+        result.Resize(h, w);
       var pixels = camTexture.GetPixels(offsetX, 0, w, h);
       // Pixels are reordered for the device rotation angle, with X flipped when the displayed
       // image is mirrored.
-      result.SetPixels(RotateMatrix(pixels, result.width, camTexture.videoRotationAngle, VerticalMirror < 0, false));
+      result.SetPixels(RotateMatrix(pixels, result.width, w, camTexture.videoRotationAngle, VerticalMirror < 0, false));
       result.Apply();
 
       if(onFinished != null)
         onFinished(result);
     }
 
-    Color[] RotateMatrix(Color[] source, int size, int rotationAngle, bool flipX, bool flipY)
+    Color[] RotateMatrix(Color[] source, int size, int width, int rotationAngle, bool flipX, bool flipY)
     {
       var rotated = new Color[source.Length];
+      int height = source.Length / width;
 
       while(rotationAngle < 0) rotationAngle += 360;
       while(rotationAngle > 360) rotationAngle -= 360;
 
-      // Walks a size-by-size grid: 90 and 270 swap x and y, 180 flips both axes, and any other
-      // angle, 360 included, keeps only the requested flips.
+      // Walks the photo's grid, size wide: 90 and 270 swap x and y, 180 flips both axes, and any
+      // other angle, 360 included, keeps only the requested flips.
       for(int x = 0; x < size; x++)
       {
-        for(int y = 0; y < size; y++)
+        for(int y = 0; y < source.Length / size; y++)
         {
-          int target = XY(x, y, size, false, false);
+          int target = XY(x, y, size, 0, false, false);
           if(rotationAngle == 0)
-            rotated[target] = source[XY(x, y, size, flipX, flipY)];
+            rotated[target] = source[XY(x, y, width, height, flipX, flipY)];
           else if(rotationAngle == 270)
-            rotated[target] = source[XY(y, x, size, flipX, !flipY)];
+            rotated[target] = source[XY(y, x, width, height, flipX, !flipY)];
           else if(rotationAngle == 90)
-            rotated[target] = source[XY(y, x, size, !flipX, flipY)];
+            rotated[target] = source[XY(y, x, width, height, !flipX, flipY)];
           else if(rotationAngle == 180)
-            rotated[target] = source[XY(x, y, size, !flipX, !flipY)];
+            rotated[target] = source[XY(x, y, width, height, !flipX, !flipY)];
           else
-            rotated[target] = source[XY(x, y, size, flipX, flipY)];
+            rotated[target] = source[XY(x, y, width, height, flipX, flipY)];
         }
       }
 
       return rotated;
     }
 
-    int XY(int x, int y, int size, bool flipX, bool flipY)
+    int XY(int x, int y, int width, int height, bool flipX, bool flipY)
     {
-      // Row-major index with optional mirroring; for size 4, (1,2) gives 9, and with flipX it
+      // Row-major index with optional mirroring; for width 4, (1,2) gives 9, and with flipX it
       // gives 10.
-      return (flipX ? size - 1 - x : x) + (flipY ? size - 1 - y : y) * size;
+      return (flipX ? width - 1 - x : x) + (flipY ? height - 1 - y : y) * width;
     }
   }
 }
