@@ -60,6 +60,21 @@ public class ScreenshotTests
         Assert.All(crop.GetPixels(), c => Assert.Equal(Sky, c));
     }
 
+    [Theory]
+    [InlineData(600, 2400, 512)]
+    [InlineData(1440, 2560, 1152)]
+    public void FullShotAboveTheCapHasTheRenderedSizeFullyDrawn(int width, int height, int w)
+    {
+        var cam = Setup(out var screenshot, out _);
+        Host.Set(screenshot, "Width", width);
+        Host.Set(screenshot, "Height", height);
+        screenshot.TakeScreenShot(cam);
+        Host.Frame();
+
+        Assert.Equal((w, 2048), (screenshot.lastScreenshot.width, screenshot.lastScreenshot.height));
+        Assert.All(screenshot.lastScreenshot.GetPixels(), c => Assert.Equal(Sky, c));
+    }
+
     [Fact]
     public void SaveLastScreenshotWritesOncePerNewShot()
     {

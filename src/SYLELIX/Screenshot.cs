@@ -39,7 +39,7 @@ namespace SYLELIX
 
         /// <summary>
         /// Sizes come from Width and Height, not the screen. sh is Height capped at textureSize.y
-        /// (2048), and sw is Height × Width / Height, so 720×1280 renders at 720×1280 with k = 1.
+        /// (2048), and sw is sh × Width / Height, so 720×1280 renders at 720×1280 with k = 1.
         /// For a crop, position is the centre measured from the texture centre and size its extent,
         /// both scaled by k. Position (0,0) with size (200,100) gives w 200, h 100, x −100 + 360 =
         /// 260 and y −50 + 640 = 590.
@@ -57,9 +57,11 @@ namespace SYLELIX
             // scale render texture size
             float sf = (float)w / (float)h;
             int sh = (int)Mathf.Min(h, textureSize.y);
-            int sw = (int)(h * sf);
+            int sw = (int)(sh * sf);
 
             float k = (float)sh / (float)h;
+            w = sw;
+            h = sh;
             size *= k;
             position *= k;
 
