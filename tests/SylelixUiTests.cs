@@ -253,6 +253,16 @@ public class SylelixUiTests
     }
 
     [Fact]
+    public void ActiveToggleOnStartWithoutTargetTogglesItsOwnObject()
+    {
+        Scene();
+        var toggle = Component<UIActiveToggle>();
+        toggle.theEvent = SYLELIX.EventType.OnStart;
+        Host.Frames(2);
+        Assert.False(toggle.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void OMPViewPlaysItsStatesAndDelaysTheHide()
     {
         Scene();

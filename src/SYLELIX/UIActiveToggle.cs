@@ -9,11 +9,11 @@ namespace SYLELIX
 
         protected override void Start()
         {
-            base.Start();
             if(Target == null)
             {
                 Target = gameObject;
             }
+            base.Start();
         }
 
         protected override void Action()
