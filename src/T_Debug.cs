@@ -54,6 +54,6 @@ public class T_Debug : MonoBehaviour {
 		});
 		slider.value = DefaultValue;
 		// The label is written here directly because setting an unchanged value fires no event.
-		valueText.text = Util.Round(DefaultValue, 2).ToString ();
+		valueText.text = Util.Round(slider.value, 2).ToString ();
 	}
 }

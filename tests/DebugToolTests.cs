@@ -16,19 +16,26 @@ public class DebugToolTests
         return row;
     }
 
-    [Fact]
-    public void TDebugBuildsButtonsTogglesAndSlidersThatCallBack()
+    static T_Debug Menu(out RectTransform settings)
     {
         Host.Reset();
         T_Debug menu = null;
-        RectTransform settings = null;
+        RectTransform rows = null;
         Lib.Scene(() =>
         {
-            settings = Lib.Add<Image>("Settings").rectTransform;
-            menu = Lib.Add<T_Debug>("Debug", null, ("m_Settings", settings), ("Prefab_Button", Template<Button>("Button", settings)),
-                ("Prefab_Toggle", Template<Toggle>("Toggle", settings)), ("Prefab_Slider", Template<Slider>("Slider", settings, true)));
+            rows = Lib.Add<Image>("Settings").rectTransform;
+            menu = Lib.Add<T_Debug>("Debug", null, ("m_Settings", rows), ("Prefab_Button", Template<Button>("Button", rows)),
+                ("Prefab_Toggle", Template<Toggle>("Toggle", rows)), ("Prefab_Slider", Template<Slider>("Slider", rows, true)));
         });
         Host.Frame();
+        settings = rows;
+        return menu;
+    }
+
+    [Fact]
+    public void TDebugBuildsButtonsTogglesAndSlidersThatCallBack()
+    {
+        var menu = Menu(out var settings);
         var calls = new List<string>();
         menu.AddButton("resetData", () => calls.Add("reset"));
         menu.AddToggle("Sound", on => calls.Add("sound " + on), true);
@@ -43,6 +50,18 @@ public class DebugToolTests
         rows[3].GetComponent<Slider>().value = 1.5f;
         Assert.Equal("1.5", rows[3].Find("Value").GetComponent<Text>().text);
         Assert.Equal(new[] { "sound True", "speed 2", "reset", "sound False", "speed 1.5" }, calls);
+    }
+
+    [Fact]
+    public void TDebugTitlesEachWordAndLabelsTheClampedSliderValue()
+    {
+        var menu = Menu(out var settings);
+        float speed = 0;
+        menu.AddButton("reset_data", () => { });
+        menu.AddSlider("Speed", 1, 3, v => speed = v, 5);
+        var rows = settings.GetChildren().Where(r => r.gameObject.activeSelf).ToList();
+        Assert.Equal("Reset Data", rows[0].Find("Title").GetComponent<Text>().text);
+        Assert.Equal((3f, "3"), (speed, rows[1].Find("Value").GetComponent<Text>().text));
     }
 }
 

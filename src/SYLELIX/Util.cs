@@ -63,7 +63,7 @@ namespace SYLELIX
         {
             var spaced = Regex.Replace(name.Replace('_', ' '), "(?<=[a-z0-9])(?=[A-Z])", " ");
             spaced = Regex.Replace(spaced, " +", " ").Trim();
-            return spaced.Length > 0 ? char.ToUpper(spaced[0]) + spaced.Substring(1) : spaced;
+            return Regex.Replace(spaced, "(^| )\\p{Ll}", m => m.Value.ToUpper());
         }
 
         public static T Parse<T>(this string value)
