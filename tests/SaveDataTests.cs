@@ -132,6 +132,20 @@ public class SaveDataTests
     }
 
     [Fact]
+    public void LoadingASaveListAgainKeepsItsItems()
+    {
+        FirstRun();
+        var list = SaveData.Root.List("list");
+        for (int i = 0; i < 5; i++)
+            list.SetPrimitive(i, i);
+        SaveData.Save();
+        list.Load();
+        list.Load();
+        Assert.Equal(5, list.Count);
+        Assert.Equal(4, list.GetPrimitive(4, 0));
+    }
+
+    [Fact]
     public void ATypeItCannotSaveIsReported()
     {
         FirstRun();

@@ -142,6 +142,7 @@ namespace Quatatix.Utils
 
     public override void Load()
     {
+      this.Values.Clear();
       foreach (var indexEntry in this.LoadIndex())
       {
         this.LoadEntry(indexEntry);
