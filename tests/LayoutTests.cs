@@ -134,6 +134,23 @@ public class LayoutTests
     }
 
     [Fact]
+    public void ProxyInACanvasCoversItsTarget()
+    {
+        Host.Reset();
+        var canvas = Lib.Add<Canvas>("Canvas").transform;
+        var box = Rect("Box", canvas, 150, 80);
+        box.anchoredPosition = new Vector2(200, -300);
+        var proxy = Lib.Add<ProxyRectTransform>("Proxy", canvas);
+        proxy.Target = box;
+        Host.Frame();
+        Vector3[] want = new Vector3[4], got = new Vector3[4];
+        box.GetWorldCorners(want);
+        proxy.RectTransform.GetWorldCorners(got);
+        for (int i = 0; i < 4; i++)
+            Near(want[i], got[i]);
+    }
+
+    [Fact]
     public void SortingOrderUsesACanvasOnUIAndASortingGroupElsewhere()
     {
         Host.Reset();

@@ -82,6 +82,8 @@ namespace UnityEngine
             var position = this.position;
             var rotation = this.rotation;
             var scale = lossyScale;
+            var rectTransform = this as RectTransform;
+            var size = rectTransform != null ? rectTransform.rect.size : Vector2.zero;
             bool wasActive = gameObject.activeInHierarchy;
 
             if (m_Parent != null)
@@ -100,6 +102,11 @@ namespace UnityEngine
                 var parentScale = newParent != null ? newParent.lossyScale : Vector3.one;
                 localScale = new Vector3(Div(scale.x, parentScale.x), Div(scale.y, parentScale.y), Div(scale.z, parentScale.z));
                 this.position = position;
+                // A RectTransform keeps its world rect: its anchors stay, its sizeDelta follows.
+                if (rectTransform != null)
+                {
+                    rectTransform.sizeDelta += size - rectTransform.rect.size;
+                }
             }
 
             Lifecycle.ParentChanged(this);
