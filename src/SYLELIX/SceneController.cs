@@ -209,7 +209,7 @@ namespace SYLELIX
         }
 
         /// <summary>
-        /// The texture is built once and given the fadeColor current at each call;
+        /// The texture is built once and recoloured when fadeColor changes;
         /// only its alpha follows fadeAlpha, while the GUI tint's RGB is kept. GUI.depth draws
         /// lower values on top, so -1000 covers other OnGUI drawing.
         /// </summary>
@@ -219,8 +219,11 @@ namespace SYLELIX
             {
                 tex = new Texture2D(1, 1);
             }
-            tex.SetPixel(0, 0, fadeColor);
-            tex.Apply();
+            if (tex.GetPixel(0, 0) != fadeColor)
+            {
+                tex.SetPixel(0, 0, fadeColor);
+                tex.Apply();
+            }
             GUI.color = new Color(GUI.color.r, GUI.color.g, GUI.color.b, fadeAlpha);
             GUI.depth = drawDepth;
             GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), tex);
