@@ -21,6 +21,9 @@ public class GameRulesTests
         Assert.Equal(3, level.Stars);
         Assert.Equal(1, level.PlaysPerfectScore);
         Assert.True(level.NextLevel.IsUnlocked);
+
+        TestGame.Play(level.NextLevel);
+        Assert.DoesNotContain(TestGame.Grid.Blocks, b => b.InCombo);
     }
 
     [Fact]

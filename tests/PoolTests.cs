@@ -71,7 +71,7 @@ public class PoolTests
 
         var items = new[] { pool.Take(), pool.Take(), pool.Take() };
         Assert.Equal((3, 4), (pool.SpawnedCount, pool.Count));
-        Assert.True(items.All(i => i.transform.parent == parent));
+        Assert.True(items.All(i => i.transform.parent == parent && i.gameObject.activeSelf));
 
         pool.Give(items[0]);
         Assert.Equal(2, pool.SpawnedCount);

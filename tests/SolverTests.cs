@@ -36,6 +36,7 @@ public class SolverTests
     [Theory]
     [InlineData("AB")]
     [InlineData("A!A!A")]
+    [InlineData("A..\n???\nAA.")]
     public void SolveClearsTheMovesWhenThereIsNoSolution(string layout)
     {
         Host.Reset();

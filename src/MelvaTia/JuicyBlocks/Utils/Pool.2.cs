@@ -58,7 +58,7 @@ namespace MelvaTia.JuicyBlocks.Utils {
           var oldDespawnedParent = m_DespawnedParent;
           m_Parent = value;
 
-          m_DespawnedParent = new GameObject("Despawned", value.GetType()).transform;
+          m_DespawnedParent = new GameObject("Despawned", value != null ? value.GetType() : typeof(Transform)).transform;
           m_DespawnedParent.SetParent(m_Parent, false);
 
           foreach (var item in m_DespawnedItems) {
@@ -123,6 +123,7 @@ namespace MelvaTia.JuicyBlocks.Utils {
       {
         GameObject go = GetGameObject(item);
         if (go != null) {
+          go.SetActive(true);
           go.SendMessageToChildren("OnSpawned");
           if (m_Parent != null) {
             go.transform.SetParent(m_Parent, false);

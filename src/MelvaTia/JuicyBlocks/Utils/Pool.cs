@@ -19,7 +19,7 @@ namespace MelvaTia.JuicyBlocks.Utils
 
 		protected static void Unregister(Pool pool, object item)
 		{
-			s_ItemsToPools[item] = pool;
+			s_ItemsToPools.Remove(item);
 		}
 
 		public static bool TryGive(object item)

@@ -141,6 +141,7 @@ namespace MelvaTia.JuicyBlocks.Games.Grids
 			block.Type = type;
 			block.State = States.MovingOn;
 			block.Matches.Clear();
+			block.Comboes.Clear();
 			block.Clear = null;
 			block.Motion.OnSpawned(space);
 

@@ -166,11 +166,11 @@ namespace MelvaTia.JuicyBlocks.Games.Grids
                 {
                     Debug.LogError("StoppedBlock stopped in another space.");
                 }
-                if (!BlocksMovingThrough.Contains(BlockMovingTo))
+                if (!BlocksMovingThrough.Contains(StoppedBlock))
                 {
                     Debug.LogError("StoppedBlock missing from BlocksMovingThrough");
                 }
-                if (!AllBlocks.Contains(BlockMovingTo))
+                if (!AllBlocks.Contains(StoppedBlock))
                 {
                     Debug.LogError("StoppedBlock missing from AllBlocks");
                 }
@@ -212,6 +212,7 @@ namespace MelvaTia.JuicyBlocks.Games.Grids
             X = -1;
             Y = -1;
             StoppedBlock = null;
+            BlockMovingTo = null;
             AllBlocks.Clear();
             BlocksMovingThrough.Clear();
             Left = null;

@@ -284,7 +284,7 @@ namespace MelvaTia.JuicyBlocks.Games.Grids {
         {
             foreach (GridSpace space in this)
             {
-                foreach (Block block in space.AllBlocks)
+                foreach (Block block in space.BlocksMovingThrough)
                 {
                     yield return block;
                 }

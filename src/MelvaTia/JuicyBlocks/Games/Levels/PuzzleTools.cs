@@ -570,13 +570,13 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
 
                         if (rightType != type)
                         {
-                            if (type != BlockTypes.Null)
+                            if (type.IsMatchable())
                                 MatchHorizontal(startX, x - 1, y);
                             startX = x;
                             type = rightType;
                         }
                     }
-                    if (type != BlockTypes.Null)
+                    if (type.IsMatchable())
                         MatchHorizontal(startX, Width - 1, y);
                 }
 
@@ -595,13 +595,13 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
 
                         if (topType != type)
                         {
-                            if (type != BlockTypes.Null)
+                            if (type.IsMatchable())
                                 MatchVertical(x, startY, y - 1);
                             startY = y;
                             type = topType;
                         }
                     }
-                    if (type != BlockTypes.Null)
+                    if (type.IsMatchable())
                         MatchVertical(x, startY, Height - 1);
                 }
 
