@@ -149,9 +149,9 @@ public class SaveDataTests
     public void ATypeItCannotSaveIsReported()
     {
         FirstRun();
-        Assert.Throws<NotSupportedException>(() => SaveData.Root.Set("x", new Unsaveable()));
-        Assert.Contains(Host.Log, l => l.Contains("No save type info found") && l.Contains(nameof(Unsaveable)));
         Assert.Throws<InvalidOperationException>(() => SaveData.Root.Get<Unsaveable>("x"));
+        Assert.Contains(Host.Log, l => l.Contains("No save type info found") && l.Contains(nameof(Unsaveable)));
+        Assert.Throws<NotSupportedException>(() => SaveData.Root.Set("x", new Unsaveable()));
     }
 
     [Fact]

@@ -245,7 +245,6 @@ namespace Quatatix.Utils
 
     protected override void Init()
     {
-      throw new NotSupportedException();
     }
   }
 
@@ -672,6 +671,9 @@ namespace Quatatix.Utils
 
     public override bool Equals(object obj)
     {
+      if (obj is SerializedNullableFloat)
+        return this == (SerializedNullableFloat)obj;
+
       if (obj == null)
         return !this.HasValue;
 
@@ -835,6 +837,9 @@ namespace Quatatix.Utils
 
     public override bool Equals(object obj)
     {
+      if (obj is SerializedNullableInt)
+        return this == (SerializedNullableInt)obj;
+
       if (obj == null)
         return !this.HasValue;
 
@@ -998,6 +1003,9 @@ namespace Quatatix.Utils
 
     public override bool Equals(object obj)
     {
+      if (obj is SerializedNullableBool)
+        return this == (SerializedNullableBool)obj;
+
       if (obj == null)
         return !this.HasValue;
 
