@@ -89,6 +89,16 @@ public class LocalisationTests
 
         var split = data.AddSplit("<color=#fff>Complete</color>\n3 Moves, Replay Hint");
         Assert.Equal(new[] { "COMPLETE", "HINT", "MOVES" }, split.Select(e => e.Key).OrderBy(k => k, System.StringComparer.Ordinal));
+
+        var more = new LocalisationEntry { Key = "MORE_MOVES" };
+        more.SetDefaultValue("+5 Moves");
+        var frenchOnly = new LocalisationEntry { Key = "SEUL" };
+        frenchOnly.Set("fr", "Seul");
+        data.Entries.AddRange(new[] { more, frenchOnly });
+        Assert.Null(frenchOnly.Get("de"));
+        Assert.Equal("HINT", data.AddSplit("Hint").Single().Key);
+        Localisation.Reset();
+        Assert.Null(data.Get("Play"));
     }
 
     [Fact]

@@ -38,6 +38,7 @@ namespace SYLELIX
         public static void Reset()
         {
             Data.Entries.Clear();
+            Data.CalibrateEntries();
         }
 
         public static void Log(string text)

@@ -161,9 +161,9 @@ namespace SYLELIX
             var split = GetSplit(text);
 
             var list = new List<LocalisationEntry>();
-            foreach (var entry in Entries.OrderByDescending(e => e.DefaultValue.Length))
+            foreach (var entry in Entries.Where(e => !string.IsNullOrEmpty(e.DefaultValue)).OrderByDescending(e => e.DefaultValue.Length))
             {
-                var match = Regex.Match(split, entry.DefaultValue, RegexOptions.IgnoreCase);
+                var match = Regex.Match(split, Regex.Escape(entry.DefaultValue), RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
                     var indexBefore = match.Index - 1;
@@ -212,12 +212,12 @@ namespace SYLELIX
 
             if (text.Length > 15)
             {
-                text = text.PadRight(15);
+                text = text.Substring(0, 15);
             }
             return text;
         }
 
-        void CalibrateEntries()
+        internal void CalibrateEntries()
         {
             Entries = Entries.OrderBy(o=> o.Key).ToList();
 
@@ -309,7 +309,7 @@ namespace SYLELIX
                     return p.Value;
                 }
             }
-            return DefaultValue;
+            return code == "en" ? null : DefaultValue;
         }
 
         public bool HasLanguage(string code)
