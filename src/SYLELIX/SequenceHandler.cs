@@ -240,7 +240,7 @@ namespace SYLELIX
 
                 if (m_delay >= delay)
                 {
-                    m_delay = delay = 0f;
+                    m_delay = delay;
                 }
 
                 else
