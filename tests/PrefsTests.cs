@@ -25,6 +25,9 @@ public class PrefsTests
         Prefs.Set("promo", new PromoSave { code = "A", count = 2 });
         Prefs.SetList("list", new List<PromoSave> { new PromoSave { code = "B" } });
         Prefs.SetDictionary("dict", new Dictionary<int, PromoSave> { { 3, new PromoSave { count = 4 } } });
+        Prefs.SetDictionary("names", new Dictionary<string, int> { { "ann", 7 } });
+        Prefs.Set("enum", Prefs.SaveType.Manual);
+        Prefs.Set("decimal", 2.5m);
 
         NewRun.Start(dir);
         MakePrefs(Prefs.SaveType.SaveOnSet);
@@ -32,6 +35,8 @@ public class PrefsTests
         Assert.Equal(("A", 2), (Prefs.Get<PromoSave>("promo").code, Prefs.Get<PromoSave>("promo").count));
         Assert.Equal("B", Prefs.GetList<PromoSave>("list").Single().code);
         Assert.Equal(4, Prefs.GetDictionary<int, PromoSave>("dict")[3].count);
+        Assert.Equal(7, Prefs.GetDictionary<string, int>("names")["ann"]);
+        Assert.Equal((Prefs.SaveType.Manual, 2.5m), (Prefs.Get<Prefs.SaveType>("enum"), Prefs.Get<decimal>("decimal")));
         Assert.Empty(Prefs.GetList<int>("none"));
         Prefs.Delete("int");
         Assert.False(Prefs.HasKey("int"));

@@ -50,8 +50,9 @@ namespace SYLELIX
         }
 
         /// <summary>
-        /// Keys are parsed from their text with Util.Parse and values read as JsonUtility JSON;
-        /// values already held in overwrite are read into rather than replaced.
+        /// Keys are parsed from their text with Util.Parse and values read as JsonUtility JSON (values
+        /// that Prefs keeps as text are parsed too); values already held in overwrite are read into
+        /// rather than replaced.
         /// </summary>
         public static Dictionary<T, K> FromJson<T, K>(string json, Dictionary<T, K> overwrite)
         {
@@ -61,13 +62,13 @@ namespace SYLELIX
             {
                 T key = wrapper.keys[i].Parse<T>();
                 K value;
-                if (dictionary.TryGetValue(key, out value) && value != null && !typeof(K).IsValueType)
+                if (dictionary.TryGetValue(key, out value) && value != null && !typeof(K).IsValueType && Prefs.IsParsedAsJson(typeof(K)))
                 {
                     JsonUtility.FromJsonOverwrite(wrapper.values[i], value);
                 }
                 else
                 {
-                    dictionary[key] = JsonUtility.FromJson<K>(wrapper.values[i]);
+                    dictionary[key] = Prefs.IsParsedAsJson(typeof(K)) ? JsonUtility.FromJson<K>(wrapper.values[i]) : wrapper.values[i].Parse<K>();
                 }
             }
             return dictionary;

@@ -44,7 +44,7 @@ namespace SYLELIX
                 set
                 {
                     m_valueRaw = value;
-                    m_value = value.ToString(); // used for debugging
+                    m_value = Convert.ToString(value); // used for debugging
                 }
             }
         }
@@ -132,13 +132,13 @@ namespace SYLELIX
         }
 
         /// <summary>
-        /// Each key is stored as its ToString text and each value as JsonUtility JSON, and the
-        /// whole map is kept as one string entry.
+        /// Each key is stored as its ToString text and each value as JsonUtility JSON (or as its
+        /// text, as Set keeps it), and the whole map is kept as one string entry.
         /// </summary>
         public static void SetDictionary<T, K>(string key, Dictionary<T, K> dict)
         {
             Instance.set(key, JsonUtilityArrays.ToJson(dict.ToDictionary(o => o.Key.ToString(),
-                o => JsonUtility.ToJson(o.Value))));
+                o => IsParsedAsJson(typeof(K)) ? JsonUtility.ToJson(o.Value) : Convert.ToString(o.Value))));
         }
 
         /// <summary>
@@ -303,12 +303,12 @@ namespace SYLELIX
         }
 
         /// <summary>
-        /// Primitives and strings are stored as plain text through ToString and Util.Parse, for
-        /// example an int 5 as "5". Every other type goes through JsonUtility.
+        /// Primitives, enums, decimals and strings are stored as plain text through ToString and
+        /// Util.Parse, for example an int 5 as "5". Every other type goes through JsonUtility.
         /// </summary>
-        private bool IsParsedAsJson(Type type)
+        internal static bool IsParsedAsJson(Type type)
         {
-            return !(type.IsPrimitive || type == typeof(string));
+            return !(type.IsPrimitive || type.IsEnum || type == typeof(decimal) || type == typeof(string));
         }
 
         // convert entries to save format

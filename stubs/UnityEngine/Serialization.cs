@@ -21,7 +21,8 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
         /// <summary>The fields the engine serializes; the engine's own types (this stand-in's) keep all their
-        /// fields but those marked [NonSerialized].</summary>
+        /// fields but those marked [NonSerialized]. An enum's own value field is none, so ToJson of an enum,
+        /// as of a primitive or a string, gives "{}".</summary>
         internal static FieldInfo[] Fields(Type type)
         {
             FieldInfo[] fields;
@@ -34,7 +35,7 @@ namespace UnityEngine
                 }
                 fields = chain
                     .SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized && IsSerializable(f.FieldType)
+                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized && !f.IsSpecialName && IsSerializable(f.FieldType)
                         && (f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.DeclaringType.Assembly == typeof(Object).Assembly))
                     .ToArray();
                 s_Fields[type] = fields;
