@@ -38,6 +38,7 @@ public class MusicController : MonoBehaviour {
     private AudioClip m_clip;
     private List<AudioLowPassFilter> filters = new List<AudioLowPassFilter>();
     private AudioSource m_source;
+    private SYLELIX.TSequence m_start;
 
     public void SetMuffled(bool isMuffled) {
         m_isMuffled = isMuffled;
@@ -115,12 +116,13 @@ public class MusicController : MonoBehaviour {
         float waitTime = (m_source == null || crossFade) ? 0.0f : fadeOutDuration + nextTrackWaitDuration;
 
         // Stop must run before the new source is assigned, because it fades out and clears
-        // m_source. It also resets m_playing, which is set again below.
+        // m_source and cancels a start still waiting. It also resets m_playing, which is set
+        // again below.
         Stop();
 
         m_source = SYLELIX.AudioUtil.SetMusic(SYLELIX.Audio.Get(clip.name));
 
-        SYLELIX.Sequencer.Sequence()
+        m_start = SYLELIX.Sequencer.Sequence()
             .Wait(waitTime)
             .Append(() => {
                 SYLELIX.AudioUtil.PlayFadeInOut(m_source, fadeInDuration);
@@ -134,6 +136,7 @@ public class MusicController : MonoBehaviour {
 
     public void Stop() {
         if (m_source != null) {
+            m_start.Kill();
             SYLELIX.AudioUtil.StopFadeOut(m_source, fadeOutDuration, true);
             m_source = null;
         }

@@ -164,6 +164,12 @@ public class AudioTests
         Host.Frames(90);
         Assert.True(second == null);
         Assert.Equal(firstName, audio.musicList.Single().clip.name);
+
+        music.Play();
+        music.Stop();
+        Host.Frames(40);
+        Assert.Empty(audio.musicList);
+        Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
     }
 
     [Fact]
