@@ -17,7 +17,7 @@ public class Profanity : Singleton<Profanity>
   protected override void OnInitialize ()
   {
     var data = Resources.Load<TextAsset>(@"ProfanityWordList");
-    words = data.text.Split('\n');
+    words = data.text.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
   }
 
   public static bool Check(string input, bool wholeWordsOnly = false)
