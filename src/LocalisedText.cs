@@ -73,7 +73,7 @@ public class LocalisedText : MonoBehaviour
             value = valueRaw;
             foreach (var entry in entries)
             {
-                value = Regex.Replace(value, entry.DefaultValue, entry.Get(Localisation.CurrentLanguage), RegexOptions.IgnoreCase);
+                value = Regex.Replace(value, Regex.Escape(entry.DefaultValue), entry.Get(Localisation.CurrentLanguage), RegexOptions.IgnoreCase);
             }
             text.text = value;
         }

@@ -42,9 +42,14 @@ public class LocalisationTests
         NewRun.Start(NewRun.Dir());
         LoadScene(true);
         Assert.All(new[] { m_Play, m_Moves, m_Score, m_Back }, t => Assert.NotNull(t.GetComponent<LocalisedText>()));
+        var free = LocalisedText.Begin(Label(m_Play.transform.parent, "Hint (free)"));
+        free.entries = new List<LocalisationEntry> { new LocalisationEntry() };
+        free.entries[0].Set("en", "Hint (free)");
+        free.entries[0].Set("fr", "Indice (gratuit)");
 
         Localisation.SetLanguage("fr");
         Assert.Equal(new[] { "Jouer", "5 Coups", "Score", "Retour" }, new[] { m_Play.text, m_Moves.text, m_Score.text, m_Back.text });
+        Assert.Equal("Indice (gratuit)", free.text.text);
         Assert.Equal("fr", PlayerPrefs.GetString("LANGUAGE"));
         m_Moves.text = "4 Moves";
         Host.Frame();
