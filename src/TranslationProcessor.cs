@@ -80,10 +80,10 @@ public class TranslationProcessor : SYLELIX.SingletonMono<TranslationProcessor> 
 
   void LateUpdate()
   {
-    if(Tasks.Count == 0)
+    if(Tasks.Count == 0 && TasksRunning.Count == 0)
     {
-      // This runs in edit mode as well as play mode; once Tasks is empty, the GameObject that
-      // carries this singleton is destroyed immediately.
+      // This runs in edit mode as well as play mode; once Tasks is empty and no job is still
+      // running, the GameObject that carries this singleton is destroyed immediately.
       DestroyImmediate(this.gameObject);
     }
   }
