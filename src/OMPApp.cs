@@ -27,6 +27,7 @@ public class OMPApp : SingletonMono<OMPApp>
 
     private int m_levelFails;
     private int m_levelStars;
+    private TSequence m_musicDelay;
 
     public static OMPConfig Config { get { return Instance.config; } }
     public static Game Game { get { return App.Instance.Metagame.Game; } }
@@ -239,6 +240,10 @@ public class OMPApp : SingletonMono<OMPApp>
     private void OnGameQuit()
     {
         m_levelFails = 0;
+        if (m_musicDelay != null)
+        {
+            m_musicDelay.Kill();
+        }
         UI.Hide<UILevelComplete>(false);
         UI.Hide<UIGame>();
         PlayMusic(false);
@@ -250,7 +255,7 @@ public class OMPApp : SingletonMono<OMPApp>
 
         m_levelStars = level.Stars;
 
-        Sequencer.Sequence().Wait(Config.musicDelay).Append(() =>
+        m_musicDelay = Sequencer.Sequence().Wait(Config.musicDelay).Append(() =>
         {
             PlayMusic(true);
         });
