@@ -88,6 +88,7 @@ namespace SYLELIX
         public static AudioSource Play(string name, float fadeDuration = 0, bool loop = false)
         {
             AudioSource source = Instance.GetSource(name);
+            if (source == null) return null;
             return loop ? Instance.PlayLoop(source, fadeDuration) : Instance.PlayOnce(source, fadeDuration);
         }
         public static AudioSource Play(AudioClip clip, float fadeDuration = 0, bool loop = false)
@@ -229,7 +230,9 @@ namespace SYLELIX
 
             stopMusic(fadeDuration);
 
-            AudioSource source = GetSource(name).SetMusic();
+            AudioSource source = GetSource(name);
+            if (source == null) return null;
+            source.SetMusic();
 
             System.Action playAction = () => PlayLoop(source, fadeDuration);
 
@@ -383,7 +386,7 @@ namespace SYLELIX
             {
                 if (Util.IsDestroyed(source))
                 {
-                    break;
+                    yield break;
                 }
                
                 if (!started)

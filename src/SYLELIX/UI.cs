@@ -276,6 +276,7 @@ namespace SYLELIX
         T show<T>(string layer, bool clearLayer) where T : UnityEngine.Component
         {
             var obj = get<T>(layer);
+            if (obj == null) { return null; }
             var view = UIView.Begin(obj.gameObject);
             view.key = GetKey<T>();
             if (clearLayer) { clear(layer); }
@@ -418,7 +419,7 @@ namespace SYLELIX
             ulayer.Add(view);
             view.layer = ulayer.layer;
 
-            history.Add(view);
+            history.SetAsLast(view);
             if (history.Count > Instance.maxHistory)
             {
                 history.RemoveAt(0);

@@ -91,6 +91,11 @@ namespace SYLELIX
 
     void UpdateCameraIndex()
     {
+      if(camTexture != null)
+      {
+        camTexture.Stop();
+        Destroy(camTexture);
+      }
       camTexture = new WebCamTexture(
         Util.HasIndex(WebCamTexture.devices, this.cameraIndex)
         ? WebCamTexture.devices[this.cameraIndex].name
