@@ -114,6 +114,19 @@ public class AudioTests
     }
 
     [Fact]
+    public void ATrackStoppedWhileWaitingForTheOldOneNeverStarts()
+    {
+        var audio = MakeAudio();
+        Audio.PlayMusic("song", 0.5f);
+        Host.Frames(40);
+        var waiting = Audio.PlayMusic("click", 0.5f);
+        Host.Frames(10);
+        Audio.StopMusic(0.5f);
+        Host.Frames(60);
+        Assert.True(waiting == null && audio.musicList.Count == 0);
+    }
+
+    [Fact]
     public void AudioUtilMakesMusicSetsVolumeAndPlaceAndStopsWithAFade()
     {
         var audio = MakeAudio();

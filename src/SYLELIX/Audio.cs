@@ -234,7 +234,7 @@ namespace SYLELIX
             if (source == null) return null;
             source.SetMusic();
 
-            System.Action playAction = () => PlayLoop(source, fadeDuration);
+            System.Action playAction = () => { if (!Util.IsDestroyed(source) && dictionary_sources[source.clip.name].Contains(source)) PlayLoop(source, fadeDuration); };
 
             if (crossfade || !wasPlayingMusic)
                 playAction(); // play immediately
