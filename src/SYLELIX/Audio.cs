@@ -88,6 +88,7 @@ namespace SYLELIX
         public static AudioSource Play(string name, float fadeDuration = 0, bool loop = false)
         {
             AudioSource source = Instance.GetSource(name);
+            if (source == null) return null;
             return loop ? Instance.PlayLoop(source, fadeDuration) : Instance.PlayOnce(source, fadeDuration);
         }
         public static AudioSource Play(AudioClip clip, float fadeDuration = 0, bool loop = false)
@@ -229,9 +230,11 @@ namespace SYLELIX
 
             stopMusic(fadeDuration);
 
-            AudioSource source = GetSource(name).SetMusic();
+            AudioSource source = GetSource(name);
+            if (source == null) return null;
+            source.SetMusic();
 
-            System.Action playAction = () => PlayLoop(source, fadeDuration);
+            System.Action playAction = () => { if (!Util.IsDestroyed(source) && dictionary_sources[source.clip.name].Contains(source)) PlayLoop(source, fadeDuration); };
 
             if (crossfade || !wasPlayingMusic)
                 playAction(); // play immediately
@@ -383,7 +386,7 @@ namespace SYLELIX
             {
                 if (Util.IsDestroyed(source))
                 {
-                    break;
+                    yield break;
                 }
                
                 if (!started)
