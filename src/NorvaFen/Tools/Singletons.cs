@@ -7,7 +7,7 @@ namespace NorvaFen.Tools
 {
     public abstract class MonoSingleton<T> : MonoSingleton where T : MonoSingleton
     {
-        public new static T Instance
+        public static T Instance
         {
             get { return Singletons.Get<T>(); }
             // Registers under typeof(T), not under the runtime type of the value.
@@ -35,6 +35,6 @@ namespace NorvaFen.Tools
 
     public abstract class Singleton<T> : Singleton where T : Singleton
     {
-        public new static T Instance { get { return Singletons.Get<T>(); } }
+        public static T Instance { get { return Singletons.Get<T>(); } }
     }
 }
