@@ -7,6 +7,7 @@ using System.Text;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 
 namespace SimpleJSON
@@ -56,7 +57,7 @@ namespace SimpleJSON
         // null.
         if (aIndex < 0 || aIndex >= m_Dict.Count)
           return null;
-        return System.Linq.Enumerable.ElementAt(m_Dict, aIndex).Value;
+        return m_Dict.ElementAt(aIndex).Value;
       }
       set
       {
@@ -65,7 +66,7 @@ namespace SimpleJSON
         // An out-of-range write is ignored and adds no entry.
         if (aIndex < 0 || aIndex >= m_Dict.Count)
           return;
-        string key = System.Linq.Enumerable.ElementAt(m_Dict, aIndex).Key;
+        string key = m_Dict.ElementAt(aIndex).Key;
         m_Dict[key] = value;
       }
     }
@@ -107,7 +108,7 @@ namespace SimpleJSON
     {
       if (aIndex < 0 || aIndex >= m_Dict.Count)
         return null;
-      var item = System.Linq.Enumerable.ElementAt(m_Dict, aIndex);
+      var item = m_Dict.ElementAt(aIndex);
       m_Dict.Remove(item.Key);
       return item.Value;
     }
@@ -117,7 +118,7 @@ namespace SimpleJSON
       try
       {
         // First throws when no value matches with ==, and the catch turns that into null.
-        var item = System.Linq.Enumerable.First(System.Linq.Enumerable.Where(m_Dict, k => k.Value == aNode));
+        var item = m_Dict.Where(k => k.Value == aNode).First();
         m_Dict.Remove(item.Key);
         return aNode;
       }
