@@ -55,11 +55,11 @@ namespace SYLELIX
             int y = 0;
 
             // scale render texture size
-            float sf = (float)w / (float)h;
+            float sf = (float)w / h;
             int sh = (int)Mathf.Min(h, textureSize.y);
             int sw = (int)(sh * sf);
 
-            float k = (float)sh / (float)h;
+            float k = (float)sh / h;
             w = sw;
             h = sh;
             size *= k;
@@ -71,10 +71,10 @@ namespace SYLELIX
                 var p0 = pos - new Vector2(size.x, size.y) / 2;
                 var p1 = pos + new Vector2(size.x, size.y) / 2;
 
-                float minx = (float)p0.x;
-                float maxx = (float)p1.x;
-                float miny = (float)p0.y;
-                float maxy = (float)p1.y;
+                float minx = p0.x;
+                float maxx = p1.x;
+                float miny = p0.y;
+                float maxy = p1.y;
 
                 w = (int)(maxx - minx);
                 h = (int)(maxy - miny);

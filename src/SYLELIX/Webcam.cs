@@ -82,7 +82,7 @@ namespace SYLELIX
       output.transform.localScale = new Vector3(VerticalMirror, 1, 1);
 
       // Correcting the texture to not be stretched
-      float aspect = ((float)camTexture.width / (float)camTexture.height);
+      float aspect = ((float)camTexture.width / camTexture.height);
       // The visible UV width is height over width, centred; for 1280x720 it is 0.5625 starting at
       // 0.21875, which shows a 720x720 square.
       output.uvRect = new Rect((1f - (1f / aspect)) / 2, 0, 1f / aspect, 1);
@@ -190,7 +190,7 @@ namespace SYLELIX
 
       int w = (int)croppedResolution.x;
       int h = (int)croppedResolution.y;
-      float aspect = ((float)camTexture.width / (float)camTexture.height);
+      float aspect = ((float)camTexture.width / camTexture.height);
       // Uses the same centring as uvRect, in pixels: a 1280x720 feed gives an offset of 280.
       int offsetX = (int)((1f - (1f / aspect)) / 2 * camTexture.width);
 
