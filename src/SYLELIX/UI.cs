@@ -105,10 +105,10 @@ namespace SYLELIX
         {
             if (canvas.worldCamera != null)
             {
-                Vector2 int_mousePosition;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRectTransform, Input.mousePosition, canvas.worldCamera, out int_mousePosition);
+                Vector2 localMousePosition;
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRectTransform, Input.mousePosition, canvas.worldCamera, out localMousePosition);
 
-                return canvas.transform.TransformPoint(int_mousePosition);
+                return canvas.transform.TransformPoint(localMousePosition);
             }
 
             return Input.mousePosition;

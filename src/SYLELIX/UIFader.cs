@@ -19,9 +19,9 @@ namespace SYLELIX
         #region --STATIC METHODS--
         public static UIFader Begin(RectTransform rt)
         {
-            var ret = Util.GetOrAddComponent<UIFader>(rt.gameObject);
-            ret.Init();
-            return ret;
+            var fader = Util.GetOrAddComponent<UIFader>(rt.gameObject);
+            fader.Init();
+            return fader;
         }
 
         protected void Init()

@@ -93,11 +93,11 @@ namespace SYLELIX{
         }
 
         void CalibrateIsVisible() {
-            bool b = IsInViewport() && IsTargetActive();
+            bool visible = IsInViewport() && IsTargetActive();
             // Alpha only changes when visibility flips, so a hide saves the current alpha once and
             // the matching show restores it.
-            if(isVisible != b){
-                isVisible = b;
+            if(isVisible != visible){
+                isVisible = visible;
                 if(isVisible){
                     cg.alpha = cg_alpha;
                 }else{
@@ -130,13 +130,13 @@ namespace SYLELIX{
         }
 
         public static UIPositioner Begin(RectTransform rt, Transform target = null ) {
-            UIPositioner up = Util.GetOrAddComponent<UIPositioner>(rt.gameObject);
-            up.rt = rt;
-            up.Init();
+            UIPositioner positioner = Util.GetOrAddComponent<UIPositioner>(rt.gameObject);
+            positioner.rt = rt;
+            positioner.Init();
             if ( target != null ) {
-                up.SetTarget( target );
+                positioner.SetTarget( target );
             }
-            return up;
+            return positioner;
         }
 
         /// <summary>
