@@ -179,8 +179,7 @@ namespace SYLELIX
             }
             if (!string.IsNullOrEmpty(split))
             {
-                var split2 = split.Split('|');
-                foreach (var p in split2)
+                foreach (var p in split.Split('|'))
                 {
                     var entry = Add(p.Trim());
                     if (entry != null)
