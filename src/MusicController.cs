@@ -145,7 +145,7 @@ public class MusicController : MonoBehaviour {
     }
 
     private void AddFilter(AudioSource source) {
-        var filter = source.gameObject.AddComponent<AudioLowPassFilter>() as AudioLowPassFilter;
+        var filter = source.gameObject.AddComponent<AudioLowPassFilter>();
         filters.Add(filter);
         SetMuffled(filter, m_muffleValue);
     }

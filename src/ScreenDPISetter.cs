@@ -20,7 +20,7 @@ public class ScreenDPISetter : MonoBehaviour
 
   public static void SetDPI(int dpi, int frameRate = 60)
   {
-    float aspectRatio = (float)Screen.height / (float)Screen.width;
+    float aspectRatio = (float)Screen.height / Screen.width;
     // Screen.dpi is a float, so the ratio is not truncated; target 320 on a 480 dpi 1080x1920
     // screen gives 720 wide and about 1280 high.
     int w = (int)((dpi / Screen.dpi) * Screen.width);

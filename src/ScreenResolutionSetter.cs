@@ -18,7 +18,7 @@ public class ScreenResolutionSetter : MonoBehaviour {
 
   public static void SetResolution(int pixelScale, int frameRate = 60)
   {
-    float aspectRatio = (float)Screen.height / (float)Screen.width;
+    float aspectRatio = (float)Screen.height / Screen.width;
     int w = pixelScale;
     // For example, Scale 640 on a 1080x1920 screen gives 640x1137, because the product is
     // truncated to int.
