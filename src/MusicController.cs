@@ -98,8 +98,7 @@ public class MusicController : MonoBehaviour {
             return;
         }
 
-        AudioClip clip = null;
-        clip = SYLELIX.Util.GetRandom<AudioClip>(clips);
+        AudioClip clip = SYLELIX.Util.GetRandom<AudioClip>(clips);
 
         // Draws again until the clip differs from the last one. With a single clip the same track
         // repeats.
