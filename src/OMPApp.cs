@@ -266,7 +266,7 @@ public class OMPApp : SingletonMono<OMPApp>
         UI.Get<UIGame>().AnimateSpawn();
     }
 
-    private void OnPauseChanged(bool m_IsPaused)
+    private void OnPauseChanged(bool isPaused)
     {
         
     }
