@@ -22,24 +22,24 @@ public class Profanity : Singleton<Profanity>
 
   public static bool Check(string input, bool wholeWordsOnly = false)
   {
-    var i = input.ToLower();
+    var lowerInput = input.ToLower();
     foreach (var word in Instance.words)
     {
-      var w = word.ToLower();
+      var lowerWord = word.ToLower();
       if(wholeWordsOnly)
       {
         // Whole-word mode splits only on spaces, so "bad!" does not match the word "bad"; the
         // input is split again for every listed word.
-        var contents = i.Split(' ');
+        var contents = lowerInput.Split(' ');
         foreach (var content in contents)
         {
-          if(content == w)
+          if(content == lowerWord)
             return true;
         }
       }
       else
       {
-        if(i.Contains(w)) // Substring contains
+        if(lowerInput.Contains(lowerWord)) // Substring contains
           return true;
       }
     }
