@@ -58,8 +58,8 @@ public class UIDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     }
 
     bool m_dragging = false;
-    Vector2 m_startDragPos;
-    Vector2 m_pos;
+    Vector2 m_dragOffset;
+    Vector2 m_startPos;
     public void OnBeginDrag(PointerEventData eventData)
     {
         if (m_dragging)
@@ -74,7 +74,7 @@ public class UIDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
             press.didPress = false;
         }
 
-        m_pos = rectTransform.anchoredPosition;
+        m_startPos = rectTransform.anchoredPosition;
 
         parentToReturnTo = transform.parent.GetComponent<RectTransform>();
         placeholderParent = parentToReturnTo;
@@ -100,7 +100,7 @@ public class UIDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
         if(eventData != null)
         {
-            m_startDragPos = transform.position.ToV2() - eventData.position;
+            m_dragOffset = transform.position.ToV2() - eventData.position;
         }
     }
 
@@ -111,7 +111,7 @@ public class UIDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
             return;
         }
 
-        transform.position = eventData.position + m_startDragPos;
+        transform.position = eventData.position + m_dragOffset;
 
         if (placeholder.transform.parent != placeholderParent)
         {
@@ -167,7 +167,7 @@ public class UIDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         {
             TweenAlpha.Begin(gameObject, 0, 1);
         }
-        rectTransform.anchoredPosition = m_pos;
+        rectTransform.anchoredPosition = m_startPos;
 
         if (OnEndDragDelegate != null) { OnEndDragDelegate(m_droppable); }
         m_droppable = null;
