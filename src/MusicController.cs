@@ -98,8 +98,7 @@ public class MusicController : MonoBehaviour {
             return;
         }
 
-        AudioClip clip = null;
-        clip = SYLELIX.Util.GetRandom<AudioClip>(clips);
+        AudioClip clip = SYLELIX.Util.GetRandom<AudioClip>(clips);
 
         // Draws again until the clip differs from the last one. With a single clip the same track
         // repeats.
@@ -145,7 +144,7 @@ public class MusicController : MonoBehaviour {
     }
 
     private void AddFilter(AudioSource source) {
-        var filter = source.gameObject.AddComponent<AudioLowPassFilter>() as AudioLowPassFilter;
+        var filter = source.gameObject.AddComponent<AudioLowPassFilter>();
         filters.Add(filter);
         SetMuffled(filter, m_muffleValue);
     }
