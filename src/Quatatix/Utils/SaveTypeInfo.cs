@@ -112,10 +112,10 @@ namespace Quatatix.Utils
 
       if (saveable != null)
       {
-        var instantiator = saveable.GetGenericArguments()[0];
-        var collection = instantiator.BaseType.GetGenericArguments()[0];
+        var collectionType = saveable.GetGenericArguments()[0];
+        var collectionKeyType = collectionType.BaseType.GetGenericArguments()[0];
 
-        return Create(type, typeof(SaveableSaveTypeInfo<, ,>), type, instantiator, collection);
+        return Create(type, typeof(SaveableSaveTypeInfo<, ,>), type, collectionType, collectionKeyType);
       }
       else if (list != null)
       {
