@@ -27,14 +27,14 @@ namespace Quatatix.Utils
         static SaveData()
         {
             // Init enum tables
-            var names = new HashSet<SaveDataTypes>();
+            var typeEnums = new HashSet<SaveDataTypes>();
 
-            foreach (var name in Enum.GetValues(typeof(SaveDataTypes)))
-                names.Add((SaveDataTypes)name);
+            foreach (var value in Enum.GetValues(typeof(SaveDataTypes)))
+                typeEnums.Add((SaveDataTypes)value);
 
             s_TypeEnumsByValueTypes = new Dictionary<Type, SaveDataTypes>();
 
-            foreach (var typeEnum in names)
+            foreach (var typeEnum in typeEnums)
             {
                 var valueType = typeEnum.GetValueType();
 
@@ -49,7 +49,7 @@ namespace Quatatix.Utils
 
             s_TypeEnumsByCodes = new Dictionary<string, SaveDataTypes>();
 
-            foreach (var typeEnum in names)
+            foreach (var typeEnum in typeEnums)
             {
                 var typeCode = typeEnum.GetCode();
 
@@ -899,14 +899,14 @@ namespace Quatatix.Utils
         {
             var sb = new System.Text.StringBuilder();
 
-            foreach (var x in entries)
+            foreach (var entry in entries)
             {
                 if (sb.Length > 0)
                     sb.Append("|");
 
-                sb.Append(SaveData.TypeCodeFromObject(x.Value));
+                sb.Append(SaveData.TypeCodeFromObject(entry.Value));
                 sb.Append(":");
-                sb.Append(EscapeIndexKey(x.Key));
+                sb.Append(EscapeIndexKey(entry.Key));
             }
 
             SaveData.SaveRaw(GetFullKey("##index##"), sb.ToString());
@@ -926,9 +926,9 @@ namespace Quatatix.Utils
         {
             SaveIndex();
 
-            foreach (var x in entries)
+            foreach (var entry in entries)
             {
-                SaveEntry(x.Key, x.Value);
+                SaveEntry(entry.Key, entry.Value);
             }
         }
 
@@ -990,9 +990,9 @@ namespace Quatatix.Utils
         {
             entries.Clear();
 
-            foreach (var x in LoadIndex())
+            foreach (var indexEntry in LoadIndex())
             {
-                LoadEntry(x);
+                LoadEntry(indexEntry);
             }
         }
 
