@@ -374,9 +374,7 @@ namespace Quatatix.Utils
         public T GetPrimitive<T>(TKey key, T defaultValue)
             where T : struct
         {
-            object obj = GetRaw(key);
-
-            if (obj is T value)
+            if (GetRaw(key) is T value)
                 return value;
             else
                 return defaultValue;
@@ -407,9 +405,7 @@ namespace Quatatix.Utils
         public T? GetNullable<T>(TKey key)
             where T : struct
         {
-            object obj = GetRaw(key);
-
-            if (obj is T value)
+            if (GetRaw(key) is T value)
                 return value;
             else
                 return null;
