@@ -91,9 +91,9 @@ namespace Quatatix.Utils
 
             TripleTouchLastUpdate = isTripleTouching;
 
-            foreach (var obj in m_ShowObjects)
+            foreach (var showObject in m_ShowObjects)
             {
-                obj.SetActive(IsVisible);
+                showObject.SetActive(IsVisible);
             }
         }
         
@@ -104,7 +104,7 @@ namespace Quatatix.Utils
             
             // ReSharper disable once PossibleLossOfFraction
             var fontSize = (int)(Screen.height * 0.025f);
-            var skin = new GUIStyle(GUI.skin.button)
+            var buttonStyle = new GUIStyle(GUI.skin.button)
             {
                 fontSize = fontSize
             };
@@ -116,13 +116,13 @@ namespace Quatatix.Utils
                 case Screens.Main:
                     GUILayout.BeginVertical();
 
-                    if (GUILayout.Button("Levels", skin))
+                    if (GUILayout.Button("Levels", buttonStyle))
                     {
                         ActiveScreen = Screens.Levels;
                         m_LevelsScrollPos = Vector2.zero;
                     }
 
-                    if (GUILayout.Button("Reset Data", skin))
+                    if (GUILayout.Button("Reset Data", buttonStyle))
                     {
                         App.Instance.ResetData();
                         UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
@@ -134,7 +134,7 @@ namespace Quatatix.Utils
                     m_LevelsScrollPos = GUILayout.BeginScrollView(m_LevelsScrollPos);
                     GUILayout.BeginVertical();
 
-                    if (GUILayout.Button("Back", skin))
+                    if (GUILayout.Button("Back", buttonStyle))
                     {
                         ActiveScreen = Screens.Main;
                     }
@@ -147,7 +147,7 @@ namespace Quatatix.Utils
 
                     foreach (var level in flatLevelList)
                     {
-                        if (GUILayout.Button($"{level.ID} ({level.Pack.ID} {level.Number})", skin))
+                        if (GUILayout.Button($"{level.ID} ({level.Pack.ID} {level.Number})", buttonStyle))
                         {
                             // End any existing games
                             App.Instance.EndGame(false, false);
