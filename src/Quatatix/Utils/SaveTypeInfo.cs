@@ -31,7 +31,7 @@ namespace Quatatix.Utils
       return Create(type, saveTypeInfoDefinition, type);
     }
 
-    private static Func<T> MakeInstantiator2<T>() where T : new()
+    private static Func<T> MakeGenericInstantiator<T>() where T : new()
     {
       return () =>
       {
@@ -55,7 +55,7 @@ namespace Quatatix.Utils
       else
       {
         return typeof(SaveTypeInfo)
-          .GetMethod("MakeInstantiator2", BindingFlags.Static | BindingFlags.NonPublic)
+          .GetMethod("MakeGenericInstantiator", BindingFlags.Static | BindingFlags.NonPublic)
           .MakeGenericMethod(type)
           .Invoke(null, new object[] { });
       }
