@@ -27,14 +27,14 @@ namespace Quatatix.Utils
         static SaveData()
         {
             // Init enum tables
-            var names = new HashSet<SaveDataTypes>();
+            var typeEnums = new HashSet<SaveDataTypes>();
 
-            foreach (var name in Enum.GetValues(typeof(SaveDataTypes)))
-                names.Add((SaveDataTypes)name);
+            foreach (var value in Enum.GetValues(typeof(SaveDataTypes)))
+                typeEnums.Add((SaveDataTypes)value);
 
             s_TypeEnumsByValueTypes = new Dictionary<Type, SaveDataTypes>();
 
-            foreach (var typeEnum in names)
+            foreach (var typeEnum in typeEnums)
             {
                 var valueType = typeEnum.GetValueType();
 
@@ -49,7 +49,7 @@ namespace Quatatix.Utils
 
             s_TypeEnumsByCodes = new Dictionary<string, SaveDataTypes>();
 
-            foreach (var typeEnum in names)
+            foreach (var typeEnum in typeEnums)
             {
                 var typeCode = typeEnum.GetCode();
 
@@ -374,9 +374,7 @@ namespace Quatatix.Utils
         public T GetPrimitive<T>(TKey key, T defaultValue)
             where T : struct
         {
-            object obj = GetRaw(key);
-
-            if (obj is T value)
+            if (GetRaw(key) is T value)
                 return value;
             else
                 return defaultValue;
@@ -407,9 +405,7 @@ namespace Quatatix.Utils
         public T? GetNullable<T>(TKey key)
             where T : struct
         {
-            object obj = GetRaw(key);
-
-            if (obj is T value)
+            if (GetRaw(key) is T value)
                 return value;
             else
                 return null;
@@ -899,14 +895,14 @@ namespace Quatatix.Utils
         {
             var sb = new System.Text.StringBuilder();
 
-            foreach (var x in entries)
+            foreach (var entry in entries)
             {
                 if (sb.Length > 0)
                     sb.Append("|");
 
-                sb.Append(SaveData.TypeCodeFromObject(x.Value));
+                sb.Append(SaveData.TypeCodeFromObject(entry.Value));
                 sb.Append(":");
-                sb.Append(EscapeIndexKey(x.Key));
+                sb.Append(EscapeIndexKey(entry.Key));
             }
 
             SaveData.SaveRaw(GetFullKey("##index##"), sb.ToString());
@@ -926,9 +922,9 @@ namespace Quatatix.Utils
         {
             SaveIndex();
 
-            foreach (var x in entries)
+            foreach (var entry in entries)
             {
-                SaveEntry(x.Key, x.Value);
+                SaveEntry(entry.Key, entry.Value);
             }
         }
 
@@ -990,9 +986,9 @@ namespace Quatatix.Utils
         {
             entries.Clear();
 
-            foreach (var x in LoadIndex())
+            foreach (var indexEntry in LoadIndex())
             {
-                LoadEntry(x);
+                LoadEntry(indexEntry);
             }
         }
 

@@ -31,7 +31,7 @@ namespace Quatatix.Utils
       return Create(type, saveTypeInfoDefinition, type);
     }
 
-    private static Func<T> MakeInstantiator2<T>() where T : new()
+    private static Func<T> MakeGenericInstantiator<T>() where T : new()
     {
       return () =>
       {
@@ -55,7 +55,7 @@ namespace Quatatix.Utils
       else
       {
         return typeof(SaveTypeInfo)
-          .GetMethod("MakeInstantiator2", BindingFlags.Static | BindingFlags.NonPublic)
+          .GetMethod("MakeGenericInstantiator", BindingFlags.Static | BindingFlags.NonPublic)
           .MakeGenericMethod(type)
           .Invoke(null, new object[] { });
       }
@@ -112,10 +112,10 @@ namespace Quatatix.Utils
 
       if (saveable != null)
       {
-        var instantiator = saveable.GetGenericArguments()[0];
-        var collection = instantiator.BaseType.GetGenericArguments()[0];
+        var collectionType = saveable.GetGenericArguments()[0];
+        var collectionKeyType = collectionType.BaseType.GetGenericArguments()[0];
 
-        return Create(type, typeof(SaveableSaveTypeInfo<, ,>), type, instantiator, collection);
+        return Create(type, typeof(SaveableSaveTypeInfo<, ,>), type, collectionType, collectionKeyType);
       }
       else if (list != null)
       {
