@@ -63,7 +63,7 @@ namespace MelvaTia.JuicyBlocks
 			set
 			{
 				m_ActiveLevelPack = value;
-				if (m_ActiveLevel != null && (object)m_ActiveLevel.Pack != (object)m_ActiveLevelPack) {
+				if (m_ActiveLevel != null && m_ActiveLevel.Pack != m_ActiveLevelPack) {
 					m_ActiveLevel = null;
 				}
 

@@ -219,7 +219,7 @@ namespace MelvaTia.JuicyBlocks.Games
 
 		private void Metagame_HintUsed(object sender, EventArgs<Level> e)
 		{
-			if ((object)e.Value != (object)Level)
+			if (e.Value != Level)
 				return;
 
 			if (Grid.MovesTaken != Level.Hints - 1 && Grid.MovesTaken > 0) {

@@ -103,7 +103,7 @@ namespace MelvaTia.JuicyBlocks.UI.Games.Grids
 				return;
 			}
 
-			var cell = Vector2.Scale(CellSize, (Vector2)transform.lossyScale);
+			var cell = Vector2.Scale(CellSize, transform.lossyScale);
 			var offset = eventData.position - m_DragStart;
 			offset = new Vector2(offset.x / cell.x, offset.y / cell.y);
 			if (offset.magnitude < OMPApp.Config.dragDeadzone)
