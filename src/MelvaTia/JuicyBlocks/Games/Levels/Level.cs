@@ -26,9 +26,7 @@ namespace MelvaTia.JuicyBlocks.Games.Levels {
 			Index = index;
 			Config = config;
 
-			App app = App.Instance;
-
-			PuzzleTools.EnsureSolved(app.m_Config, config);
+			PuzzleTools.EnsureSolved(App.Instance.m_Config, config);
 		}
 		
 		////////////////////////////////////////////////////////////////////////////
