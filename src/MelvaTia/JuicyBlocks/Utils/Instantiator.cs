@@ -5,47 +5,47 @@ namespace MelvaTia.JuicyBlocks.Utils
 {
 	public abstract class Instantiator<T>
 	{
-		private static System.Reflection.ConstructorInfo s_ComponentInstantiatorConstructor1;
-		private static bool s_ComponentInstantiatorConstructor1_Calculated = false;
-		static System.Reflection.ConstructorInfo ComponentInstantiatorConstructor1
+		private static System.Reflection.ConstructorInfo s_ComponentInstantiatorDefaultConstructor;
+		private static bool s_ComponentInstantiatorDefaultConstructor_Calculated = false;
+		static System.Reflection.ConstructorInfo ComponentInstantiatorDefaultConstructor
 		{
 			get
 			{
-				if (!s_ComponentInstantiatorConstructor1_Calculated)
+				if (!s_ComponentInstantiatorDefaultConstructor_Calculated)
 				{
 					if (typeof(T).IsSubclassOf(typeof(UnityEngine.Component)))
 					{
-						s_ComponentInstantiatorConstructor1 = typeof(ComponentInstantiator<>).MakeGenericType(typeof(T)).GetConstructor(new Type[] { });
+						s_ComponentInstantiatorDefaultConstructor = typeof(ComponentInstantiator<>).MakeGenericType(typeof(T)).GetConstructor(new Type[] { });
 					}
 					else
 					{
-						s_ComponentInstantiatorConstructor1 = null;
+						s_ComponentInstantiatorDefaultConstructor = null;
 					}
-					s_ComponentInstantiatorConstructor1_Calculated = true;
+					s_ComponentInstantiatorDefaultConstructor_Calculated = true;
 				}
-				return s_ComponentInstantiatorConstructor1;
+				return s_ComponentInstantiatorDefaultConstructor;
 			}
 		}
 
-		private static System.Reflection.ConstructorInfo s_ComponentInstantiatorConstructor2;
-		private static bool s_ComponentInstantiatorConstructor2_Calculated;
-		static System.Reflection.ConstructorInfo ComponentInstantiatorConstructor2
+		private static System.Reflection.ConstructorInfo s_ComponentInstantiatorPrefabConstructor;
+		private static bool s_ComponentInstantiatorPrefabConstructor_Calculated;
+		static System.Reflection.ConstructorInfo ComponentInstantiatorPrefabConstructor
 		{
 			get
 			{
-				if (!s_ComponentInstantiatorConstructor2_Calculated)
+				if (!s_ComponentInstantiatorPrefabConstructor_Calculated)
 				{
 					if (typeof(T).IsSubclassOf(typeof(UnityEngine.Component)))
 					{
-						s_ComponentInstantiatorConstructor2 = typeof(ComponentInstantiator<>).MakeGenericType(typeof(T)).GetConstructor(new Type[] {typeof(T)});
+						s_ComponentInstantiatorPrefabConstructor = typeof(ComponentInstantiator<>).MakeGenericType(typeof(T)).GetConstructor(new Type[] {typeof(T)});
 					}
 					else
 					{
-						s_ComponentInstantiatorConstructor2 = null;
+						s_ComponentInstantiatorPrefabConstructor = null;
 					}
-					s_ComponentInstantiatorConstructor2_Calculated = true;
+					s_ComponentInstantiatorPrefabConstructor_Calculated = true;
 				}
-				return s_ComponentInstantiatorConstructor2;
+				return s_ComponentInstantiatorPrefabConstructor;
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace MelvaTia.JuicyBlocks.Utils
 				{
 					if (typeof(T).IsSubclassOf(typeof(UnityEngine.Component)))
 					{
-						s_Default = (Instantiator<T>)ComponentInstantiatorConstructor1.Invoke(new object[] {});
+						s_Default = (Instantiator<T>)ComponentInstantiatorDefaultConstructor.Invoke(new object[] {});
 					}
 					else if (typeof(T) == typeof(UnityEngine.GameObject))
 					{
@@ -82,7 +82,7 @@ namespace MelvaTia.JuicyBlocks.Utils
 			if (typeof(T).IsSubclassOf(typeof(UnityEngine.Component)))
 			{
 				var p = (UnityEngine.Component)(object)prefab;
-				return (Instantiator<T>)ComponentInstantiatorConstructor2.Invoke(new object[] { p });
+				return (Instantiator<T>)ComponentInstantiatorPrefabConstructor.Invoke(new object[] { p });
 			}
 			else if (typeof(T) == typeof(UnityEngine.GameObject))
 			{
