@@ -162,8 +162,8 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
         public class State
         {
             static Dictionary<BlockTypes, int> s_CountByType = new Dictionary<BlockTypes, int>();
-            List<Move> s_Moves = new List<Move>();
-            List<Space> s_SpacesMatched = new List<Space>();
+            List<Move> m_Moves = new List<Move>();
+            List<Space> m_SpacesMatched = new List<Space>();
 
             public State(SharedGridResource sharedGridResource)
             {
@@ -426,9 +426,9 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
 
             public List<Move> GetMoves()
             {
-                s_Moves.Clear();
-                s_Moves.AddRange(_GetMoves());
-                return s_Moves;
+                m_Moves.Clear();
+                m_Moves.AddRange(_GetMoves());
+                return m_Moves;
             }
 
             #endregion
@@ -521,7 +521,7 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
 
                 for (int x = startX; x <= endX; x++)
                 {
-                    s_SpacesMatched.Add(new Space(x, y));
+                    m_SpacesMatched.Add(new Space(x, y));
                 }
             }
 
@@ -533,7 +533,7 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
 
                 for (int y = startY; y <= endY; y++)
                 {
-                    s_SpacesMatched.Add(new Space(x, y));
+                    m_SpacesMatched.Add(new Space(x, y));
                 }
             }
 
@@ -555,7 +555,7 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
             bool SnapMatch()
             {
                 //Horizontal
-                s_SpacesMatched.Clear();
+                m_SpacesMatched.Clear();
                 for (int y = 0; y < Height; y++)
                 {
                     int startX = 0;
@@ -605,9 +605,9 @@ namespace MelvaTia.JuicyBlocks.Games.Levels
                         MatchVertical(x, startY, Height - 1);
                 }
 
-                if (s_SpacesMatched.Count > 0)
+                if (m_SpacesMatched.Count > 0)
                 {
-                    foreach (var space in s_SpacesMatched)
+                    foreach (var space in m_SpacesMatched)
                         this[space.X, space.Y] = BlockTypes.Null;
                     return true;
                 }
