@@ -63,15 +63,15 @@ namespace MelvaTia.JuicyBlocks.UI
 			{
 				var property = properties[i];
 				
-				var p = new PropertyChain(parent, property);
-				s_PropertyGetters.Add(prefix + property.Name, p);
+				var chain = new PropertyChain(parent, property);
+				s_PropertyGetters.Add(prefix + property.Name, chain);
 
 				var propertyType = property.PropertyType;
 				if (
 					propertyType == typeof(Level) ||
 					propertyType == typeof(LevelPack))
 				{
-					AddProperties(propertyType, prefix + property.Name + ".", p);
+					AddProperties(propertyType, prefix + property.Name + ".", chain);
 				}
 			}
 
@@ -80,13 +80,13 @@ namespace MelvaTia.JuicyBlocks.UI
 
 		public object GetPropertyValue(string name)
 		{
-			PropertyChain property;
-			if (!s_PropertyGetters.TryGetValue(name, out property))
+			PropertyChain chain;
+			if (!s_PropertyGetters.TryGetValue(name, out chain))
 			{
 				return null;
 			}
 
-			return property.Evaluate(this);
+			return chain.Evaluate(this);
 		}
 
 		public UIContext Parent
