@@ -54,10 +54,10 @@ namespace MelvaTia.JuicyBlocks.UI.Games.Levels
 		// Use this for initialization
 		void Start()
 		{
-			CreateLevels();
+			CreateLevelPackButtons();
 		}
 
-		private void CreateLevels()
+		private void CreateLevelPackButtons()
 		{
 			for (int levelPackIndex = 0; levelPackIndex < Metagame.Instance.LevelPacks.Count; levelPackIndex++)
 			{
